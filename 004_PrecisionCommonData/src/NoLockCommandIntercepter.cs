@@ -1,0 +1,65 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
+using System.Data.Common;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Precision.Common.Data
+{
+	/// <summary>
+	/// Add to context.OnConfiguring(DbContextOptionsBuilder options)
+	///
+	/// if(context is EntryDataContext)
+	///		options.AddInterceptors(new NoLockCommandIntercepter());
+	/// </summary>
+	public class NoLockCommandIntercepter : DbCommandInterceptor
+	{
+		public const string NO_LOCK_TAG = "--NO_LOCK--";
+		public override InterceptionResult<DbDataReader> ReaderExecuting(
+		DbCommand command, CommandEventData eventData, InterceptionResult<DbDataReader> result)
+		{
+			AddNoLockHint(command);
+			return base.ReaderExecuting(command, eventData, result);
+		}
+
+		public override ValueTask<InterceptionResult<DbDataReader>> ReaderExecutingAsync(DbCommand command, CommandEventData eventData, InterceptionResult<DbDataReader> result, CancellationToken cancellationToken = default)
+		{
+			AddNoLockHint(command);
+			return base.ReaderExecutingAsync(command, eventData, result, cancellationToken);
+		}
+
+		/// <summary>
+		/// Only commands tagged through WithNoLock are rewritten; each table after FROM or JOIN
+		/// gets WITH (NOLOCK) appended.
+		/// </summary>
+		private void AddNoLockHint(DbCommand command)
+		{
+			if (command.CommandText.Contains(NO_LOCK_TAG))
+			{
+				// Matches only a single-part name such as "[Orders]", not schema-qualified names.
+				Regex rg = new Regex("(FROM|JOIN)\\s+\\[?\\w+\\]?", RegexOptions.IgnoreCase);
+
+				string result = rg.Replace(command.CommandText, "$& WITH (NOLOCK)");
+
+				command.CommandText = result;
+			}
+		}
+	}
+
+	public static class NoLockExtension
+	{
+		/// <summary>
+		/// See NoLockCommandIntercepter
+		/// https://docs.microsoft.com/en-us/ef/core/logging-events-diagnostics/interceptors#example-command-interceptor-to-add-a-query-hint
+		/// </summary>
+		/// <typeparam name="T"></typeparam>
+		/// <param name="query"></param>
+		/// <returns></returns>
+		public static IQueryable<T> WithNoLock<T>(this IQueryable<T> query)
+		{
+			return query.TagWith(NoLockCommandIntercepter.NO_LOCK_TAG);
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using Posh.Data;
+using Posh.Pi;
+using Serilog;
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Data;
+using Telerik.Windows.Controls;
+
+
+namespace Posh.Notifications;
+
+/// <summary>
+/// Interaction logic for NotificationDialog.xaml
+/// </summary>
+public partial class NotificationDialog : WindowBase, WP.IPosition
+{
+    public NotificationDialog()
+    {
+        InitializeComponent();
+        this.RegisterPosition(WP.CenterParent);
+        // The caption follows the view model's Header, one way.
+        Caption.SetBinding(CaptionProperty, new Binding("Header") { Mode = BindingMode.OneWay });
+    }
+
+    [SuppressMessage("Critical Code Smell", "S3877:Exceptions should not be thrown from unexpected methods", Justification = "<Pending>")]
+    public void ShowMoreInfoDialog()
+    {
+        // The dialog is resolved through the main window's service lookup. With no main window, or
+        // a null result, this throws instead of silently showing nothing.
+        var dialog = Application.Current.MainWindow?.GetRequiredService<MoreInfoDialog>();
+        if (dialog != null)
+            dialog.Owner = this;
+        else
+            throw new Exception(nameof(dialog) + " was null");
+
+        dialog.Show();
+    }
+
+
+    
+}
