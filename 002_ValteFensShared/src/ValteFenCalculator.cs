@@ -1,4 +1,3 @@
-using ValteFens.Shared.Interfaces;
 using System.Diagnostics.CodeAnalysis;
 using static ValteFens.Shared.ValteFenInputSettings;
 

@@ -1,4 +1,3 @@
-using ValteFens.Shared.Interfaces;
 
 namespace ValteFens.Shared;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using ValteFen.Compiler.Data;
 using ValteFen.Compiler.Helpers;
 using ValteFen.Compiler.Standardizations;
-using Precision.Framework.Core.Functional;
 
 namespace ValteFen.Compiler
 {

@@ -290,7 +290,7 @@ public class ValteFenCompiler
             var turns = reader.LoadValteFensFromFile(log.IsEnabled(Serilog.Events.LogEventLevel.Verbose));
             ValteFenRecords.AddRange(turns);
         }
-        catch (ValteFenReader.MalformedHtmlFileException ex)
+        catch (Reader.MalformedHtmlFileException ex)
         {
             // Whether the file is a Pre or Cur report is judged only from "Pre" appearing anywhere
             // in the file path.

@@ -355,8 +355,8 @@ namespace ValteFen.Reader
       }
 
       /// <summary>
-      /// The percent sign was stripped earlier, so "12.5" becomes 0.125. Parsing uses the current
-      /// culture.
+      /// The percent sign was stripped earlier, so "12.5" stays 12.5; StandardizeMixPercents makes
+      /// it a fraction. Parsing uses the current culture.
       /// </summary>
       public decimal? ConvertToPercent(int index)
       {
@@ -364,7 +364,7 @@ namespace ValteFen.Reader
           return null;
 
         if (decimal.TryParse(Values[index], out var value))
-          return value / 100m;
+          return value;
 
         return null;
       }

@@ -78,7 +78,6 @@ namespace ValteFen.Compiler.Fabrication
 				.OrderBy(x => x.FamilySegment)
 				.ThenBy(x => x.SubCategoryCode)
 				.ToArray()
-				.AsEnumerable()
 				.SetFingerprint()
 				.Distinct()
 				.ToArray();

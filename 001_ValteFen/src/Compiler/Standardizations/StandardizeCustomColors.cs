@@ -1,4 +1,5 @@
 using ValteFen.Compiler.Data;
+using Precision.Common;
 
 namespace ValteFen.Compiler.Standardizations
 {
