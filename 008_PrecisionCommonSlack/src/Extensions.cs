@@ -10,6 +10,7 @@ public static class Extensions
 {
     public const int STRING_MAX_LENGTH = 2500;
     public const int BLOCK_MAX_LENGTH = 2900;
+    public const string DefaultUrl = "https://slack.com/api/";
 
     public static IHttpClientBuilder AddSlackHttpClient(this IServiceCollection services,
         IConfiguration config, SlackMessageBuilder? defaultMessage = null)
@@ -32,14 +33,14 @@ public static class Extensions
             // The token is read once, when the client is created, so a token changed later only
             // applies to clients created afterwards.
             http.DefaultRequestHeaders.Add("Authorization", "Bearer " + opts.CurrentValue.Token);
-            http.BaseAddress = new Uri("https://slack.com/api/");
+            http.BaseAddress = new Uri(opts.CurrentValue.Url ?? DefaultUrl);
         });
 
         return services.AddHttpClient<SlackHttpClient>((svcs, http) =>
         {
             var opts = svcs.GetService<IOptionsMonitor<SlackOptions>>();
             http.DefaultRequestHeaders.Add("Authorization", "Bearer " + opts.CurrentValue.Token);
-            http.BaseAddress = new Uri("https://slack.com/api/");
+            http.BaseAddress = new Uri(opts.CurrentValue.Url ?? DefaultUrl);
         });
     }
 

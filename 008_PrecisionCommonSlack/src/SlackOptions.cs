@@ -1,7 +1,8 @@
 namespace Precision.Common.Slack;
 
 /// <summary>
-/// Bound from the "Slack" configuration section. Only Token is read by the shown code.
+/// Bound from the "Slack" configuration section: the API base address (Slack's when not set) and
+/// the bot token.
 /// </summary>
 public class SlackOptions
 {
