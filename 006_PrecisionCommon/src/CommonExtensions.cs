@@ -15,8 +15,6 @@ public static class CommonExtensions
 
     public static bool IsNullOrEmpty<T>(this IEnumerable<T> items) => items == null || !items.Any();
 
-    public static bool IsNotNullOrEmpty<T>(this IEnumerable<T> items) => !items.IsNullOrEmpty();
-
     public static bool None<T>(this IEnumerable<T> items) => !items.Any();
 
     public static bool None<T>(this IEnumerable<T> items, Func<T, bool> predicate) => !items.Any(predicate);
