@@ -10,8 +10,8 @@ namespace Posh.Tests;
 
 public sealed class ValteFenCompileTests : IDisposable
 {
-    readonly RemoteDbStandInFile remote = new();
-    readonly string directory = Directory.CreateTempSubdirectory("valtefen").FullName;
+    internal readonly RemoteDbStandInFile remote = new();
+    internal readonly string directory = Directory.CreateTempSubdirectory("valtefen").FullName;
 
     public static readonly DealerVehicle F150 = new()
     {
@@ -49,7 +49,7 @@ public sealed class ValteFenCompileTests : IDisposable
         .Section("Body", "Paint",
             new[] { ("XLT SuperCrew (W1E)", "Agate Black (UM)", 3, 40m, 2), ("", "Old White Name", 5, 60m, 3) });
 
-    ValteFenCompiler Compile(IServiceScope scope)
+    internal ValteFenCompiler Compile(IServiceScope scope)
     {
         scope.UpdateScopedDealerVehicle(F150);
         var compiler = scope.ServiceProvider.GetRequiredService<ValteFenCompiler>();

@@ -1,4 +1,5 @@
 using ValteFen.Compiler.Data;
+using DealerVehicle = ValteFen.Compiler.Data.DealerVehicle;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Posh.Data;

@@ -108,6 +108,7 @@ public class SalesValteFenCompiler : ValteFenCompiler
                     // so a rerun replaces the stored rows instead of adding to them.
                     FormattableString sql = $@"
                                 DELETE FROM vwPosh_ValteFen_Detail WHERE DealerCode = {Vehicle.DealerCode} AND VehicleName like {vehicleNamePattern};
+                                DELETE FROM vwPosh_ValteFen_Family_Total WHERE DealerID = {Vehicle.DealerID} AND VehicleName like {vehicleNamePattern};
                                 DELETE FROM ValteFen_Progress WHERE DealerID = {Vehicle.DealerID} AND VehicleName = {Vehicle.VehicleName};      
                             ";
                     db.Database.ExecuteSqlInterpolated(sql);
@@ -116,6 +117,7 @@ public class SalesValteFenCompiler : ValteFenCompiler
                     try
                     {
                         await db.BulkInsertAsync(rows, cancellationToken: cancellationToken);
+                        await db.BulkInsertAsync(Journal.FamilyTotals, cancellationToken: cancellationToken);
                     }
                     catch (Exception ex)
                     {
