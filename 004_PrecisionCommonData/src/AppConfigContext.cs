@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using Precision.Common.Data;
-using Precision.Common.Identity;
 using VehicleName = Precision.Common.Data.VehicleName;
 
 namespace Precision.Common.Data
@@ -53,7 +52,7 @@ namespace Precision.Common.Data
         public virtual DbSet<Precision.Common.Data.VehicleOTD> OTDVehicles { get; set; }
 
         public virtual DbSet<Precision.Common.Data.RawVehicle> AllVehicles { get; set; }
-        public virtual DbSet<Precision.Common.Identity.IDPSettings> IDP_Settings { get; set; }
+        public virtual DbSet<Precision.Common.Data.IDPSettings> IDP_Settings { get; set; }
         public virtual DbSet<Precision.Common.Data.ValteFen_PowertrainLookup> ValteFen_PowertrainLookup { get; set; }
         public virtual DbSet<Precision.Common.Data.WbdoReplacement> WbdoReplacements { get; set; }
         public virtual DbSet<Precision.Common.Data.AnchorColumn> AnchorColumns { get; set; }

@@ -3,7 +3,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Newtonsoft.Json;
-using Precision.Common.Interceptors;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 

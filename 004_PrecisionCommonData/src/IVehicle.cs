@@ -14,6 +14,10 @@ namespace Precision.Common.Data
         int Year { get; set; }
         string WholesaleGasCode { get; set; }
         string WholesaleElecCode { get; set; }
+        string Brand { get; set; }
+        string VehicleKey { get; set; }
+        bool HasEntity { get; set; }
+        bool IsIR { get; set; }
     }
 
     /// <summary>
@@ -30,5 +34,7 @@ namespace Precision.Common.Data
     /// </summary>
     public interface IDealerVehicle : IVehicle, IDealerKey
     {
+        string CatalogId_Country { get; }
+        DateTime? IRStartDate { get; }
     }
 }

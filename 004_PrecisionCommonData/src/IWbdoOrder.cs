@@ -1,6 +1,5 @@
 namespace Precision.Common.Data
 {
-    using Interceptors;
     using Microsoft.EntityFrameworkCore;
     using Microsoft.EntityFrameworkCore.Metadata.Builders;
     using Newtonsoft.Json;

@@ -4,7 +4,6 @@ namespace Precision.Common.Data
     using Microsoft.EntityFrameworkCore.Metadata.Builders;
     using Newtonsoft.Json;
     using Serilog;
-    using Precision.Common.Interceptors;
     using Microsoft.EntityFrameworkCore;
     using System.Linq.Expressions;
 

@@ -2,7 +2,6 @@ namespace Precision.Common.Data
 {
     #region using
 
-    using Interceptors;
     using Microsoft.EntityFrameworkCore;
     using Microsoft.EntityFrameworkCore.Metadata.Builders;
     using Newtonsoft.Json;

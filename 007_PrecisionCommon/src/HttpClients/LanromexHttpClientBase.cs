@@ -10,7 +10,6 @@ using Newtonsoft.Json.Serialization;
 using Polly;
 using Precision.Common.HttpClients.Auth;
 using Precision.Common.HttpClients.Policies;
-using Precision.Common.Serialization;
 using Precision.Common.Slack;
 using Serilog;
 
@@ -106,7 +105,7 @@ namespace Precision.Common.HttpClients
                 {
                     // Transport failures are wrapped so callers only need to catch
                     // LanromexAPIException.
-                    throw new LanromexAPIException(errorMessage: ex.GetErrorMessages(), ex);
+                    throw new LanromexAPIException(message: ex.GetErrorMessages(), ex);
                 }
                 catch (ExecutionRejectedException ex)
                 {
@@ -254,7 +253,7 @@ namespace Precision.Common.HttpClients
             }
             catch (HttpRequestException ex)
             {
-                throw new LanromexAPIException(errorMessage: ex.GetErrorMessages(), ex);
+                throw new LanromexAPIException(message: ex.GetErrorMessages(), ex);
             }
             catch (Exception)
             {

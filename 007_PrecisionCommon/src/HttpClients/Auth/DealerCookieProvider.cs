@@ -40,7 +40,7 @@ internal class DealerCookieProvider
         // The store lives only as long as the auth lifetime for this key: once that cancellation
         // token fires, the cache entry expires and the next GetOrCreate builds a new, empty
         // container.
-        var token = new CancellationChangeToken(lifetimeProvider.Get(Enums.LifetimeName.Auth, authKey));
+        var token = new CancellationChangeToken(lifetimeProvider.Get(LifetimeName.Auth, authKey));
         var options = new MemoryCacheEntryOptions()
             .AddExpirationToken(token)
             .RegisterPostEvictionCallback((key, value, reason, state) =>

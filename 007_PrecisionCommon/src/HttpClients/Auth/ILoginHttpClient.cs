@@ -1,5 +1,4 @@
 using Polly.Wrap;
-using Precision.Common.HttpClients.Http;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;

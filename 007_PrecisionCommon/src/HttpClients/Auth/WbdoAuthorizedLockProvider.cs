@@ -1,7 +1,7 @@
 using LazyCache;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Primitives;
-using Precision.Common.HttpClients.Http;
+using Precision.Common.Data;
 using Precision.Common.HttpClients.Wbdo;
 using Serilog;
 using System.Threading;

@@ -1,4 +1,4 @@
-using DbContextGenerator;
+using Precision.Common.Data.JSONConverters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Precision.Common.Data;

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Precision.Common.HttpClients.JSONConverters;
+using Precision.Common.Data.JSONConverters;
 
 namespace Precision.Common.HttpClients.Wbdo;
 
