@@ -34,6 +34,7 @@ namespace Precision.Common.Data
     /// </summary>
     public interface IDealerVehicle : IVehicle, IDealerKey
     {
+        string DealerName { get; }
         string CatalogId_Country { get; }
         DateTime? IRStartDate { get; }
     }

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Posh.Data;
+using Precision.Common.Data;
 using Posh.Notifications;
 using Posh.Notifications.Utilities;
 using Posh.Pi;

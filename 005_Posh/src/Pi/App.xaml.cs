@@ -127,6 +127,7 @@ public partial class App : Application
    protected override void OnStartup(StartupEventArgs e)
    {
       base.OnStartup(e);
+      this.SetupAppExceptionHandling();
       // Any failure in host build, directory setup or migration ends the app with exit code 1.
       try
       {
@@ -159,6 +160,7 @@ public partial class App : Application
               .AddValteFenCompiler(configuration)
               .AddTransient<MainWindow>()
               .AddTransient<NotificationDialog>()
+              .AddTransient<MoreInfoDialog>()
               .AddTransient<NotificationDialogViewModel>()
               .AddSingleton<SalesVinCompiler>()
               .AddScoped<MainWindowViewModel>()

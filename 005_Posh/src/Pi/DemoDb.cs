@@ -9,6 +9,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Posh.Data;
+using Posh.Notifications;
 using Posh.Pi.Models;
 using Precision.Common;
 using Serilog;

@@ -8,6 +8,7 @@ using Posh.Data;
 
 using Precision;
 using Precision.Common;
+using System.IO;
 using Precision.Common.Data;
 using Precision.Fatr.Shared;
 using Precision.Vin.Compiler;

@@ -1,3 +1,5 @@
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Posh.Notifications;
 using Serilog;
 using System;
@@ -5,13 +7,21 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
 
 namespace Posh.Pi;
 
 internal static class StartupExtensions
 {
+	/// <summary>
+	/// The databases need nothing more here: the remote one's options come with
+	/// AddValteFenCompiler (ConnectionStrings:DefaultConnection) and the local one is opened from
+	/// DemoDb's own options.
+	/// </summary>
+	public static IServiceCollection AddDatabaseConfig(this IServiceCollection services, IConfiguration configuration)
+	{
+		return services;
+	}
+
 	public static void SetupAppExceptionHandling(this Application application)
 	{
 		// The process still ends after this handler runs, so the dialog reads App Crash and offers

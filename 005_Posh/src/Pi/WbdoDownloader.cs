@@ -2,6 +2,7 @@ using Posh.Data;
 using Posh.Pi.Models;
 
 using Precision.Common;
+using System.IO;
 using Precision.Common.Data;
 using Precision.Common.HttpClients;
 using Precision.Fatr.Shared;
