@@ -35,6 +35,7 @@ namespace Precision.Common.Data
     public interface IDealerVehicle : IVehicle, IDealerKey
     {
         string DealerName { get; }
+        string DealerSalesCode { get; }
         string CatalogId_Country { get; }
         DateTime? IRStartDate { get; }
     }

@@ -37,10 +37,12 @@ namespace Precision.Common.HttpClients
 
         /// <summary>
         /// Fills the dealer's keys (<see cref="Keys.DealerCode"/>, <see cref="Keys.SalesCode"/>)
-        /// into a URL or request body.
+        /// into a URL or request body; the sales code of a dealer vehicle has its division letter,
+        /// that of a bare dealer key is its code.
         /// </summary>
         private static string Fill(string text, IDealerKey dealer)
-            => text?.Replace(Keys.DealerCode, dealer.DealerCode).Replace(Keys.SalesCode, dealer.DealerCode);
+            => text?.Replace(Keys.DealerCode, dealer.DealerCode)
+                .Replace(Keys.SalesCode, dealer is IDealerVehicle vehicle ? vehicle.DealerSalesCode : dealer.DealerCode);
 
         private static NotSupportedException EndpointNotKnown(string member)
             => new($"{member}: the program names no endpoint for it.");
