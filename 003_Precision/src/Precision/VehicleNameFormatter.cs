@@ -27,9 +27,10 @@ public static class VehicleNameFormatter
 	/// </summary>
 	public static bool GetStandardNames(string vehicleName, out string[] names)
 	{
-		if (formats.TryGetValue(vehicleName.Trim(), out names))
+		var name = vehicleName.Trim();
+		if (formats.TryGetValue(name, out names))
 			return true;
-		names = new[] { vehicleName.Trim(), vehicleName.Trim() };
+		names = new[] { name, name };
 		return false;
 	}
 }

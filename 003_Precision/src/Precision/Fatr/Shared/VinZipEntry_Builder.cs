@@ -53,9 +53,10 @@ public class VinZipEntry_Builder : IDisposable
 
 	public VinZipEntry_Builder ExcludeEntries(Func<VINReportDetail, bool> exclude)
 	{
-		foreach (var entry in entries.Where(exclude))
+		var excluded = entries.Where(exclude).ToArray();
+		foreach (var entry in excluded)
 			log.Information("Skipping {file}: excluded", entry.FileName);
-		entries = entries.Where(x => !exclude(x)).ToArray();
+		entries = entries.Except(excluded).ToArray();
 		return this;
 	}
 
