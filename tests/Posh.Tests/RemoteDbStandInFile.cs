@@ -28,7 +28,13 @@ CREATE TABLE ValteFen_Replacement_Category (OldCategoryName TEXT, NewCategoryNam
 CREATE TABLE ValteFen_Category_Sort (Category TEXT, DetailSort TEXT, SummarySort TEXT);
 CREATE TABLE ValteFen_CustomTotals_Configuration (ConfigID INTEGER, VehicleName TEXT, FamilyTitle TEXT, RowDescription TEXT, RowSort INTEGER, SearchCategories TEXT, SearchCategoryCodes TEXT, SearchSubCategoryCodes TEXT);
 CREATE TABLE vwDealerVehicles (DealerID INTEGER, DealerCode TEXT, DealerName TEXT, Country TEXT, RegionCode TEXT, Name TEXT, VehicleKey TEXT, HasEntity INTEGER, IsOTD INTEGER, IsIR INTEGER, Brand TEXT);
-CREATE TABLE Vehicle_Specialty (VehicleName TEXT, SpecialtyName TEXT, Category TEXT, CategoryCodes TEXT);");
+CREATE TABLE Vehicle_Specialty (VehicleName TEXT, SpecialtyName TEXT, Category TEXT, CategoryCodes TEXT);
+CREATE TABLE vwActiveDealerCodes (DealerID INTEGER, DealerCode TEXT, DivisionCode TEXT, Country TEXT);
+CREATE TABLE Vehicle_Name (ReportVehicleName TEXT, StandardVehicleName TEXT, ClientVehicleName TEXT);
+CREATE TABLE VIN_Template (VehicleName TEXT, VinFileColumnName TEXT, VinTableColumnName TEXT);
+CREATE TABLE VIN_Template_Code_Mapping (VehicleName TEXT, ColumnName TEXT, ConcepCode TEXT, NewCode TEXT);
+CREATE TABLE ValteFen_PTGrouping_Lookup (Vehicle TEXT, BodyCode TEXT, PepCode TEXT, PTGrouping TEXT);
+CREATE TABLE vwPosh_CustomColors (ColorCode TEXT, HTMLColor TEXT);");
     }
 
     public void Execute(string sql)

@@ -8,6 +8,8 @@ using Xunit;
 
 namespace Posh.Tests;
 
+/// <summary>The compile hashes through one shared builder, so it never runs beside another.</summary>
+[Collection("App statics")]
 public sealed class ValteFenCompileTests : IDisposable
 {
     internal readonly RemoteDbStandInFile remote = new();
