@@ -1,6 +1,7 @@
 using System.Text;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Posh.Notifications.Utilities;
 using Precision.Common.Slack;
 using SlackStandIn;
 using Xunit;
@@ -68,5 +69,17 @@ public sealed class SlackTests : IDisposable
         var refused = await client.NewMessage("#nowhere").AddMarkdown("lost").Send();
         Assert.Null(refused.Thread);
         Assert.Throws<InvalidOperationException>(() => refused.NewMessage());
+    }
+
+    [Fact]
+    public async Task The_log_snippet_is_the_last_lines_each_on_its_own_line()
+    {
+        var log = Path.GetTempFileName();
+        File.WriteAllLines(log, Enumerable.Range(1, 50).Select(i => $"log line {i}"));
+
+        var text = await ReverseFileReader.ReadTextAsync(log, 3);
+        File.Delete(log);
+
+        Assert.Equal(new[] { "log line 48", "log line 49", "log line 50", "" }, text.Split('\n'));
     }
 }

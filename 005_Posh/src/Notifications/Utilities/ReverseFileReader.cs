@@ -39,14 +39,12 @@ internal static class ReverseFileReader
                var c = (char)buffer[i];
                if (c == '\n')
                {
-                  // Newlines are dropped and the scan stops at newline lineCount+1 from the end.
-                  // For example, lineCount 2 on "a\nb\nc\n" gives "bc".
+                  // The scan stops at newline lineCount+1 from the end.
+                  // For example, lineCount 2 on "a\nb\nc\n" gives "b\nc\n".
                   if (++newlinesCount > lineCount)
                   {
                      break;
                   }
-
-                  continue;
                }
 
                content.Insert(0, c);
