@@ -1,5 +1,4 @@
 using System.IO.Compression;
-using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -27,6 +26,8 @@ public sealed class AppJobTests : IDisposable
     readonly RemoteDbStandInFile remote = new();
     readonly string directory = Directory.CreateTempSubdirectory("posh").FullName;
     readonly WbdoStandInServer wbdo;
+    /// <summary>As MainWindowViewModel hands out numbers to new dealers with no dealer stored.</summary>
+    int nextDealerNumber = -1;
 
     public AppJobTests()
     {
@@ -56,7 +57,6 @@ INSERT INTO ValteFen_Replacement_IYST (Vehicle, OldValue, NewValue, ConcepCode) 
     {
         wbdo.Dispose();
         remote.Dispose();
-        SqliteConnection.ClearAllPools();
         Directory.Delete(directory, true);
     }
 
@@ -87,7 +87,7 @@ INSERT INTO ValteFen_Replacement_IYST (Vehicle, OldValue, NewValue, ConcepCode) 
     }
 
     /// <summary>MainWindow's import: a stored name keeps its ID and is replaced, a new one gets the next number.</summary>
-    void Import(RemoteDb remoteDb, ref int nextDealerNumber, params string[] lines)
+    void Import(RemoteDb remoteDb, params string[] lines)
     {
         foreach (var line in lines)
         {
@@ -111,10 +111,9 @@ INSERT INTO ValteFen_Replacement_IYST (Vehicle, OldValue, NewValue, ConcepCode) 
     {
         using var services = BuildServices();
         using var remoteDb = services.CreateScope().ServiceProvider.GetRequiredService<RemoteDb>();
-        var next = -1;
 
-        Import(remoteDb, ref next, "Dealer One,F12345,L54321", "22222,Dealer Two");
-        Import(remoteDb, ref next, "Dealer One,F12345");
+        Import(remoteDb, "Dealer One,F12345,L54321", "22222,Dealer Two");
+        Import(remoteDb, "Dealer One,F12345");
 
         using var db = new DemoDb(false);
         Assert.Equal(new[] { ("Dealer One", -1, "12345", (string)null), ("Dealer Two", -2, "22222", null) },
@@ -149,10 +148,9 @@ INSERT INTO ValteFen_Replacement_IYST (Vehicle, OldValue, NewValue, ConcepCode) 
         using var services = BuildServices();
         using var scope = services.CreateScope();
         var vinCompiler = services.GetRequiredService<SalesVinCompiler>();
-        var next = -1;
         using (var remoteDb = scope.ServiceProvider.GetRequiredService<RemoteDb>())
         {
-            Import(remoteDb, ref next, "Dealer One,F12345");
+            Import(remoteDb, "Dealer One,F12345");
             // MainWindowViewModel.Initialize's remote configuration.
             using (var localDb = new DemoDb(false))
             {
