@@ -46,13 +46,13 @@ public partial class NotificationDialogViewModel : ObservableObject
             var logText = await ReverseFileReader.ReadTextAsync(GetLastLogFilePath(), 30);
             var content = "";
             // Each group becomes a bold key followed by its tab-indented values, e.g. key "ABC123"
-            // with "x","y" gives "*ABC123*\n\tx\n\ty". An empty key emits only the values, with no
+            // with "x","y" gives "*ABC123*\n\tx\n\ty\n". An empty key emits only the values, with no
             // heading.
             foreach (var pair in Context.Content)
             {
                 if (pair.Key.IsNotNullOrEmpty())
                     content += "*"+pair.Key + "*\n\t";
-                content += pair.Value.StringJoin("\n\t");
+                content += pair.Value.StringJoin("\n\t") + "\n";
             }
 
             var firstMessage = _slackHttpClient.NewMessage("#posh")
@@ -80,14 +80,13 @@ $@"
             // The long details and the log go as a separate file upload, after the main message
             // has been sent.
             await message.SendAsFile(moreInfo, "More_Details");
+            SlackText = "Sent";
         }
         catch (Exception e)
         {
             Log.Error("Failed to send message to slack\r\n{ErrorMessages}", e.GetErrorMessages());
             MessageBox.Show("Well that sucks. I couldn't send this to slack");
         }
-
-        SlackText = "Sent";
 
 
     }

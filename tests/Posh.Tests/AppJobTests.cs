@@ -191,9 +191,27 @@ INSERT INTO ValteFen_Replacement_IYST (Vehicle, OldValue, NewValue, ConcepCode) 
         Assert.Equal((2, 0), await Compile(true, false));
         var compiled = await Compile(false, true);
         Assert.True(compiled.Item2 > 0);
-        // "Both" replaces the rows of the runs before it.
+        // "Both" replaces the rows of the runs before it, and not those of a vehicle whose name
+        // starts with this one's.
+        using (var db = new DemoDb(false))
+        {
+            var other = db.ValteFenDetails.AsNoTracking().First();
+            other.VehicleName = "F-150 Lightning";
+            db.ValteFenDetails.Add(other);
+            db.SaveChanges();
+        }
+        compiled.Item2++;
         Assert.Equal(compiled, await Compile(true, true));
         Assert.Equal(new[] { "12345.F-150.2025.csv", "12345.F-150.Cur.html", "12345.F-150.Pre.html", "12345.zip" }, extracted);
+
+        // An insert that fails keeps the rows of the last run.
+        using (var db = new DemoDb(false))
+            db.Database.ExecuteSqlRaw(@"CREATE TRIGGER NoVin BEFORE INSERT ON vwPosh_Vin_Detail BEGIN SELECT RAISE(ABORT, 'disk full'); END;
+CREATE TRIGGER NoValteFen BEFORE INSERT ON vwPosh_ValteFen_Detail BEGIN SELECT RAISE(ABORT, 'disk full'); END;");
+        Assert.Equal(compiled, await Compile(false, true));
+        await Assert.ThrowsAsync<DbUpdateException>(() => Compile(true, false));
+        using (var db = new DemoDb(false))
+            Assert.Equal(compiled, (db.VinDetails.Count(), db.ValteFenDetails.Count()));
 
         using (var db = new DemoDb(false))
         {

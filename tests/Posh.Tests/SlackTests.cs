@@ -75,11 +75,11 @@ public sealed class SlackTests : IDisposable
     public async Task The_log_snippet_is_the_last_lines_each_on_its_own_line()
     {
         var log = Path.GetTempFileName();
-        File.WriteAllLines(log, Enumerable.Range(1, 50).Select(i => $"log line {i}"));
+        File.WriteAllLines(log, Enumerable.Range(1, 50).Select(i => $"log line {i} für Müller"));
 
         var text = await ReverseFileReader.ReadTextAsync(log, 3);
         File.Delete(log);
 
-        Assert.Equal(new[] { "log line 48", "log line 49", "log line 50", "" }, text.Split('\n'));
+        Assert.Equal(new[] { "log line 48 für Müller", "log line 49 für Müller", "log line 50 für Müller", "" }, text.Split('\n'));
     }
 }

@@ -104,7 +104,7 @@ public partial class MainWindowViewModel : ObservableObject
 			// Progress counts dealer codes, not dealers, because one dealer can carry several
 			// codes.
 			var dealerCodes = SelectedDealers.SelectMany(x => x.GetDealerCodes()).ToArray();
-			log.Information("Compiling {Reports} for:{dealers}", dealerCodes);
+			log.Information("Compiling {Reports} for:{dealers}", flag, dealerCodes);
 			int index = 0;
 			foreach (var dealer in dealerCodes)
 			{
@@ -223,9 +223,9 @@ public partial class MainWindowViewModel : ObservableObject
 		using var db = new DemoDb(false);
 		var dealers = await db.SalesDealers.ToArrayAsync();
 		// Min throws on an empty sequence, so with no stored dealers the counter keeps its
-		// starting value of -1.
+		// starting value of -1. New numbers stay below zero and below every stored ID.
 		if(dealers.Any())
-		    nextDealerNumber = dealers.Min(x => x.DealerID)-1;
+		    nextDealerNumber = Math.Min(dealers.Min(x => x.DealerID), 0)-1;
 		foreach (var dealer in dealers)
 		{
 			Dealers.Add(new ObservableSalesDealer(dealer));

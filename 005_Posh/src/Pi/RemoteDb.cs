@@ -108,7 +108,7 @@ public class RemoteDb : LocalDbContext, IVinDataStore
     d.[DealerCode]
 	,d.VehicleName
     ,[CategoryCode]
-	,CAST(ROUND((IFNULL(DealerInventoryVolume,0) + IFNULL(DealerInventoryInTransit,0)) / CAST(t.DealerInventoryTotal AS DECIMAL),2) AS DECIMAL(3,2)) InventoryMix
+	,CAST(ROUND((COALESCE(DealerInventoryVolume,0) + COALESCE(DealerInventoryInTransit,0)) / CAST(t.DealerInventoryTotal AS DECIMAL),2) AS DECIMAL(3,2)) InventoryMix
     ,ROUND([TargetMix],2) AS TargetMix
 	,ROUND(MarketArea_Heat,2) AS MarketAreaHeat
   FROM Precision_App_Config.dbo.vwPosh_ValteFen_Detail d

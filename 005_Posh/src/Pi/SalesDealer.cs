@@ -88,7 +88,7 @@ public class ObservableSalesDealer(SalesDealer dealer) : ObservableObject
 
 			// A Lanromex code starting with A is copied into LincolnCode as well.
 			if (value is not null && value.StartsWith("A"))
-				SetProperty(SalesDealer.LincolnCode, value, SalesDealer, (u, n) => u.LincolnCode = n);
+				SetProperty(SalesDealer.LincolnCode, value, SalesDealer, (u, n) => u.LincolnCode = n, nameof(LincolnCode));
 		}
 	}
 	public string LincolnCode

@@ -43,6 +43,8 @@ namespace Posh.Pi
         .ForEach(x => x.DealerID = dealer.DealerID);
 
       using var db = new DemoDb(false);
+      // The delete and the insert commit together, so a failed insert keeps the stored rows.
+      await using var transaction = await db.Database.BeginTransactionAsync();
 
       // Only vehicles present in this file are deleted, so the dealer's rows for other vehicles
       // stay.
@@ -68,6 +70,7 @@ namespace Posh.Pi
           JsonConvert.SerializeObject(vinDetailRecords.Distinct().ToArray()));
 
       await db.BulkInsertAsync(vinDetailRecordsWithID);
+      await transaction.CommitAsync();
     }
 
     public async Task Initialize(RemoteDb remoteDb)

@@ -35,7 +35,7 @@ namespace Posh.Pi
 
         // The sales code is the division code followed by the dealer code.
         var code = impersonate.DivisionCode + dealerCode;
-        var requestResponse = await wbdo.GetResponseAsync(
+        using var requestResponse = await wbdo.GetResponseAsync(
           $"api/dashboard/v1/sales-code/{code}/get-reports.do?reportUrl=https%3A%2F%2Fapi.int.mss.lanromex.com%2Fog-services%2Fapi%2Freports%2Fconsolidatedreports%2Fallvehicleline%3FdealerId%3D{code}",
           impersonate.DealerID, impersonate.DealerCode);
 
@@ -43,7 +43,7 @@ namespace Posh.Pi
         // is left as it was.
         if (requestResponse?.IsSuccessStatusCode == true)
         {
-          var responseStream = await requestResponse.Content.ReadAsStreamAsync();
+          using var responseStream = await requestResponse.Content.ReadAsStreamAsync();
 
           // File.Create truncates an existing file at this path.
           using var file = File.Create(filePath);
@@ -85,13 +85,13 @@ namespace Posh.Pi
       try
       {
         var code = impersonate.DivisionCode + dealerCode;
-        var requestResponse = await wbdo.GetResponseAsync(
+        using var requestResponse = await wbdo.GetResponseAsync(
           $"api/dashboard/v1/sales-code/{code}/get-reports.do?reportUrl=https%3A%2F%2Fapi.int.mss.lanromex.com%2Fog-services%2Fapi%2Freports%2Fvindetailsreport%2Fallvehicleline%3FdealerId%3D{code}",
           impersonate.DealerID, impersonate.DealerCode);
 
         if (requestResponse?.IsSuccessStatusCode == true)
         {
-          var responseStream = await requestResponse.Content.ReadAsStreamAsync();
+          using var responseStream = await requestResponse.Content.ReadAsStreamAsync();
 
           using var file = File.Create(filePath);
 

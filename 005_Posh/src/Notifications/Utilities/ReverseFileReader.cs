@@ -14,6 +14,7 @@ internal static class ReverseFileReader
    public static async Task<string> ReadTextAsync(string path, int lineCount)
    {
       var content = new System.Text.StringBuilder();
+      var bytes = new System.Collections.Generic.List<byte>();
       try
       {
          if (path is null)
@@ -36,8 +37,7 @@ internal static class ReverseFileReader
 
             for (int i = read - 1; i >= 0; i--)
             {
-               var c = (char)buffer[i];
-               if (c == '\n')
+               if (buffer[i] == '\n')
                {
                   // The scan stops at newline lineCount+1 from the end.
                   // For example, lineCount 2 on "a\nb\nc\n" gives "b\nc\n".
@@ -47,7 +47,7 @@ internal static class ReverseFileReader
                   }
                }
 
-               content.Insert(0, c);
+               bytes.Insert(0, buffer[i]);
             }
          }
       }
@@ -57,6 +57,7 @@ internal static class ReverseFileReader
          content.Append(exception.GetErrorMessages());
       }
 
-      return content.ToString();
+      // The log is UTF-8, so the bytes are decoded together once the scan is done.
+      return content.Insert(0, System.Text.Encoding.UTF8.GetString(bytes.ToArray())).ToString();
    }
 }

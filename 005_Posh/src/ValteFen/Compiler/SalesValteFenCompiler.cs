@@ -100,15 +100,19 @@ public class SalesValteFenCompiler : ValteFenCompiler
                 {
                     log.Verbose("Saving ValteFens to Db for {dealer} {vehicle}", Vehicle.DealerCode,Vehicle.VehicleName);
                     using var db = new DemoDb(false);
+                    // The deletes, inserts and progress row commit together, so a failed insert
+                    // keeps the stored rows and progress.
+                    await using var transaction = await db.Database.BeginTransactionAsync(cancellationToken);
 
-                    // Trailing % makes the detail delete a prefix match, e.g. "Sales" also removes
-                    // "SalesUsed". The progress delete matches the name exactly.
-                    var vehicleNamePattern = Vehicle.VehicleName + "%";
+                    // The "Vehicle|Specialty" pattern also removes the rows of the vehicle's
+                    // specialties, e.g. "Sales|Chassis", but not those of "SalesUsed". The progress
+                    // delete matches the name exactly.
+                    var vehicleNamePattern = Vehicle.VehicleName + "|%";
                     // Interpolated values become SQL parameters. The old rows are deleted first,
                     // so a rerun replaces the stored rows instead of adding to them.
                     FormattableString sql = $@"
-                                DELETE FROM vwPosh_ValteFen_Detail WHERE DealerCode = {Vehicle.DealerCode} AND VehicleName like {vehicleNamePattern};
-                                DELETE FROM vwPosh_ValteFen_Family_Total WHERE DealerID = {Vehicle.DealerID} AND VehicleName like {vehicleNamePattern};
+                                DELETE FROM vwPosh_ValteFen_Detail WHERE DealerCode = {Vehicle.DealerCode} AND (VehicleName = {Vehicle.VehicleName} OR VehicleName like {vehicleNamePattern});
+                                DELETE FROM vwPosh_ValteFen_Family_Total WHERE DealerID = {Vehicle.DealerID} AND (VehicleName = {Vehicle.VehicleName} OR VehicleName like {vehicleNamePattern});
                                 DELETE FROM ValteFen_Progress WHERE DealerID = {Vehicle.DealerID} AND VehicleName = {Vehicle.VehicleName};      
                             ";
                     db.Database.ExecuteSqlInterpolated(sql);
@@ -121,9 +125,9 @@ public class SalesValteFenCompiler : ValteFenCompiler
                     }
                     catch (Exception ex)
                     {
-                        // A failed bulk insert is only logged, and the progress row is still
-                        // saved.
+                        // A failed bulk insert is logged and rolls the save back.
                         log.Error(ex, "BulkInsertAsync failed");
+                        throw;
                     }
 
                     var progress = ValteFenConverter.ConvertProgress(Progress);
@@ -131,6 +135,7 @@ public class SalesValteFenCompiler : ValteFenCompiler
                     
 
                     await db.SaveChangesAsync(cancellationToken);
+                    await transaction.CommitAsync(cancellationToken);
                 }
             }
             catch (Exception ex)
