@@ -37,7 +37,7 @@ public class SlackCachedMessage
         if (layout.Count == 0)
             throw new InvalidOperationException("You must call Initialize before calling AddOrCreateMainMessage");
 
-        // A thread older than 20 hours is dropped so the next call posts a fresh main message,
+        // A thread started more than 20 hours ago is dropped so the next call posts a fresh main message,
         // which gives roughly one main thread a day.
         if (DateTime.Now.Subtract(lastRan).TotalHours > 20) ThreadId = null;
 
@@ -51,8 +51,7 @@ public class SlackCachedMessage
             // If the send fails the thread stays null, so the next call tries to post the main
             // message again.
             ThreadId = message.Thread;
+            lastRan = DateTime.Now;
         }
-
-        lastRan = DateTime.Now;
     }
 }

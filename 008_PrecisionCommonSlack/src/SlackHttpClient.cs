@@ -70,7 +70,8 @@ public class SlackHttpClient: ISlackHttpClient
         {
             Channel = channel,
             Thread = thread_ts,
-            Content = stackTrace
+            Content = stackTrace,
+            FileName = "StackTrace.txt"
         });
     }
 
@@ -117,10 +118,13 @@ public class SlackHttpClient: ISlackHttpClient
                 uploadResponse.EnsureSuccessStatusCode();
             }
             
-            //3. Notify Slack of the completed upload
+            //3. Notify Slack of the completed upload, which shares the file to the channel and thread
             var formData = new
             {
-                files = new [] {new {id= fileId}}
+                files = new [] {new {id= fileId, title = attachment.Title}},
+                channel_id = attachment.Channel,
+                thread_ts = attachment.Thread,
+                initial_comment = attachment.Comment
             };
         
             StringContent confirmUploadContent = new(JsonConvert.SerializeObject(formData),

@@ -85,7 +85,7 @@ public class SlackMessageBuilder: ISlackMessageBuilder
             FileName = fileName ?? string.Empty,
             Title = fileName ?? string.Empty,
             Comment = comment ?? string.Empty,
-            FileType = fileName?.Split('.').Last() ?? string.Empty
+            FileType = Path.GetExtension(fileName ?? string.Empty).TrimStart('.')
         };
 
         // The client is null for builders made by CreateWitoutClient, so sending from them throws

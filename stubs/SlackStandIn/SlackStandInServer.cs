@@ -3,7 +3,7 @@
 //   chat.postMessage              -> ok with a new ts, or ok:false channel_not_found for a channel it doesn't know
 //   files.getUploadURLExternal    -> an upload URL on this server and a file id
 //   POST {upload URL}             -> keeps the bytes
-//   files.completeUploadExternal  -> ok for the file ids it handed out
+//   files.completeUploadExternal  -> ok for the file ids it handed out; keeps the request (channel, thread)
 // Point the client at it with the setting Slack:Url = BaseUrl.
 using System.Net;
 using System.Net.Sockets;
@@ -22,6 +22,7 @@ public sealed class SlackStandInServer : IDisposable
     public List<JObject> Messages { get; } = new();
     public Dictionary<string, byte[]> Uploads { get; } = new();
     public List<string> CompletedFiles { get; } = new();
+    public List<JObject> Completions { get; } = new();
 
     public SlackStandInServer(params string[] channels)
     {
@@ -70,10 +71,12 @@ public sealed class SlackStandInServer : IDisposable
                     Uploads[id] = Array.Empty<byte>();
                     return new JObject { ["ok"] = true, ["upload_url"] = $"{BaseUrl.Replace("/api/", "/upload/")}{id}", ["file_id"] = id };
                 case "/api/files.completeUploadExternal":
-                    var ids = JObject.Parse(Encoding.UTF8.GetString(body))["files"]!.Select(x => (string)x["id"]!).ToArray();
+                    var completion = JObject.Parse(Encoding.UTF8.GetString(body));
+                    var ids = completion["files"]!.Select(x => (string)x["id"]!).ToArray();
                     if (ids.Any(x => !Uploads.ContainsKey(x)))
                         return new JObject { ["ok"] = false, ["error"] = "file_not_found" };
                     CompletedFiles.AddRange(ids);
+                    Completions.Add(completion);
                     return new JObject { ["ok"] = true };
                 default:
                     if (path.StartsWith("/upload/") && Uploads.ContainsKey(path[8..]))

@@ -3,6 +3,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Posh.Notifications.Utilities;
 using Precision.Common.Slack;
+using Precision.Common.Slack.Interaction;
 using SlackStandIn;
 using Xunit;
 
@@ -51,6 +52,12 @@ public sealed class SlackTests : IDisposable
 
         var file = Assert.Single(slack.CompletedFiles);
         Assert.Contains("More Info and log", Encoding.UTF8.GetString(slack.Uploads[file]));
+        // The upload is shared to the message's channel and thread.
+        Assert.Equal(("#posh", message.Thread), ((string)slack.Completions[0]["channel_id"], (string)slack.Completions[0]["thread_ts"]));
+
+        // A stack trace attached without a file name is uploaded too.
+        await ((ISlackHttpClient)services.GetRequiredService<SlackHttpClient>()).AttachMessageAsFile("#posh", message.Thread, "at Compile()");
+        Assert.Equal(2, slack.CompletedFiles.Count);
     }
 
     [Fact]
@@ -69,6 +76,10 @@ public sealed class SlackTests : IDisposable
         var refused = await client.NewMessage("#nowhere").AddMarkdown("lost").Send();
         Assert.Null(refused.Thread);
         Assert.Throws<InvalidOperationException>(() => refused.NewMessage());
+
+        // An input with no length set leaves the maximum to Slack.
+        await services.GetRequiredService<SlackHttpClient>().NewMessage("#posh").Add(new InputBlock { Element = new PlainTextInputElement { ActionId = "note" } }).Send();
+        Assert.Null(slack.Messages[^1]["blocks"][0]["element"]["max_length"]);
     }
 
     [Fact]

@@ -71,11 +71,10 @@ public class PlainTextInputElement : IBlockElement
     public PlainTextComposition? Placeholder;
 
     /// <summary>
-    /// int.MaxValue is not the type's default value, so it is always serialized unless it is
-    /// changed to zero.
+    /// Zero is omitted from the JSON, so Slack's own maximum applies unless a length is set.
     /// </summary>
     [JsonProperty("max_length", DefaultValueHandling = DefaultValueHandling.Ignore)]
-    public int MaxLength = int.MaxValue;
+    public int MaxLength;
 
     /// <summary>
     /// Zero is omitted from the JSON, so no minimum length is sent.
