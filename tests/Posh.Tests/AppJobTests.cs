@@ -48,7 +48,7 @@ INSERT INTO vwDealerVehicles VALUES (1,'12345','Dealer One','USA','NE','F-150','
     (1,'54321','Dealer One','USA','NE','Navigator','Navigator|2025',0,0,0,'L');
 INSERT INTO ValteFen_Category_Sort VALUES ('Body','01','01'), ('Pep','02','02'), ('Paint','03','03'), ('Entity','04','04');
 INSERT INTO Vehicle_Name VALUES ('F150','F-150','F150');
-INSERT INTO VIN_Template VALUES ('F-150','Tow Pkg','Tow');
+INSERT INTO VIN_Template VALUES ('F-150','Tow Pkg','Tow'), ('Ranger','Tow Pkg','Tow');
 INSERT INTO ValteFen_PTGrouping_Lookup VALUES ('F-150','W1E','300A','G');
 INSERT INTO ValteFen_Replacement_IYST (Vehicle, OldValue, NewValue, ConcepCode) VALUES ('F-150','XLT 4x4','XLT 4x4','W2L.P/G|H'), ('F-150','Lariat 4x4','Lariat 4x4','W3L.P/G|L');");
     }

@@ -81,7 +81,8 @@ public class FileLocker
 
 		// Ends when either the caller cancels or the timeout elapses; both make the method return
 		// false.
-		var tokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, new CancellationTokenSource(timeout).Token);
+		using var timeoutSource = new CancellationTokenSource(timeout);
+		using var tokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, timeoutSource.Token);
 
 		try
 		{

@@ -102,9 +102,9 @@ public class VinConfigurationCollection
 		{
 			if (t.VehicleName.IsNotNullOrEmpty())
 			{
-				// Throws KeyNotFoundException when the vehicle was not passed to the constructor,
-				// because this indexes the dictionary directly instead of the adding indexer.
-				addTemplate(t, Configurations[t.VehicleName]);
+				// The adding indexer, so a vehicle not passed to the constructor gets its own
+				// configuration.
+				addTemplate(t, this[t.VehicleName]);
 			}
 			else
 			{
