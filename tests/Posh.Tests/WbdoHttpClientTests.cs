@@ -4,6 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Precision.Common.HttpClients;
 using Precision.Common.HttpClients.Auth;
+using Precision.Common.HttpClients.Wbdo;
 using Precision.Common.Slack;
 using WbdoStandIn;
 using Xunit;
@@ -87,6 +88,27 @@ public sealed class WbdoHttpClientTests : IDisposable
         var wbdo = services.GetRequiredService<IWbdoHttpClient>();
 
         await Assert.ThrowsAsync<LanromexAPIException>(() => wbdo.PostAsync("api/orders/v1/list.do", "{}", 7, "12345"));
+    }
+
+    [Fact]
+    public void The_feature_hash_holds_fleet_options_and_an_entity_copy_keeps_a_retail_division()
+    {
+        static ConfigForExistResponse Reply() => new()
+        {
+            ConfigDetails = new OrderConfiguration
+            {
+                Pep = { new Feature { id = "300A", State = "SELECTED" } },
+                FleetOptions = { new Feature { id = "FLT", State = "SELECTED" } },
+            }
+        };
+        var reply = Reply();
+#pragma warning disable CS0618 // read first, as SetOptions' fallback does
+        Assert.DoesNotContain(reply.AllSaveableFeatures, x => x.id == "FLT");
+#pragma warning restore CS0618
+        Assert.Equal(Reply().GetFeatureHash(), reply.GetFeatureHash());
+
+        var retail = CreateConfigRequestFactory.Requests.StandardRequest().AsRetail();
+        Assert.Null(CreateConfigRequestFactory.Requests.ToEntityChangeRequest(retail).Division);
     }
 
     sealed class StatusHandler(HttpStatusCode status) : HttpMessageHandler

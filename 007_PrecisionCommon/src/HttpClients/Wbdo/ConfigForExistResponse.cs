@@ -20,6 +20,7 @@ namespace Precision.Common.HttpClients.Wbdo
         /// </summary>
         private static readonly string[] SelectableStates = ["SELECTED", "INCLUDED"];
         public Feature[] _AllFeatures;
+        private Feature[] _EveryFeature;
         public OrderDetail OrderDetails;
         public OrderConfiguration ConfigDetails;
         [JsonProperty("messages")]
@@ -40,7 +41,7 @@ namespace Precision.Common.HttpClients.Wbdo
                 {
                     // Union drops duplicates by Feature equality, so a feature listed in two
                     // groups appears once only if Feature compares by value. The result is cached
-                    // in _AllFeatures, which EveryFeature shares.
+                    // in _AllFeatures.
                     _AllFeatures = ConfigDetails.acrs
                     .Union(ConfigDetails.Additional)
                     .Union(ConfigDetails.Pep)
@@ -60,17 +61,16 @@ namespace Precision.Common.HttpClients.Wbdo
         }
 
         /// <summary>
-        /// Same list as AllSaveableFeatures plus FleetOptions. Whichever of the two properties is
-        /// read first fills _AllFeatures, so the other then returns that same cached set.
+        /// Same list as AllSaveableFeatures plus FleetOptions, cached apart from it.
         /// </summary>
         public IEnumerable<Feature> EveryFeature
         {
             get
             {
                 // self hydrating collection
-                if (_AllFeatures == null)
+                if (_EveryFeature == null)
                 {
-                    _AllFeatures = ConfigDetails.acrs
+                    _EveryFeature = ConfigDetails.acrs
                     .Union(ConfigDetails.Additional)
                     .Union(ConfigDetails.Pep)
                     .Union(ConfigDetails.EquipmentGroupOptions)
@@ -85,7 +85,7 @@ namespace Precision.Common.HttpClients.Wbdo
                     .Union(ConfigDetails.TuToneB ?? ([]))
                     .ToArray();
                 }
-                return _AllFeatures;
+                return _EveryFeature;
             }
         }
 

@@ -343,6 +343,8 @@ public static class CreateConfigRequestFactory
             // We have to overridde the default dealercode value
             _request.DealerCode = request.DealerCode;
             _request.DealerID = request.DealerID;
+            // A cleared (retail) division is left out of the JSON, so it is copied too.
+            _request.Division = request.Division;
 
             return _request.WithFeatures(request._Constraint.Entity);
         }

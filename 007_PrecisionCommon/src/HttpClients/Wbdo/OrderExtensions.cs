@@ -162,8 +162,6 @@ namespace Precision.Common.HttpClients.Wbdo
             {
                 order.DetailsDownloadedOn = DateTime.Now;
                 order.UpdatedTs = response.OrderDetails.UpdatedTs;
-                // The hash fills the shared _AllFeatures cache through EveryFeature, so the later
-                // SetOptions call sees the list that includes FleetOptions.
                 order.FeatureHash = response.GetFeatureHash();
                 if (order.WbdoCreatedDate2 != response.OrderDetails.CreatedDate)
                 {

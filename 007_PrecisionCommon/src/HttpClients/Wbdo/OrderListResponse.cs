@@ -189,9 +189,8 @@ public class OrderListResponse
 
         public override string ToString()
         {
-            // Joins message values with the literal two characters "/n", not a line break. A null
-            // Message array or a null Value throws here.
-            return Precision.Common.Extensions.StringJoin(Message.Select(x => x.Value.ToString()),"/n");
+            // Joins message values with line breaks; with no Message array there is no text.
+            return Message == null ? null : Precision.Common.Extensions.StringJoin(Message.Select(x => x.Value?.ToString()),"\n");
         }
     }
 

@@ -108,7 +108,7 @@ namespace Precision.Common.HttpClients.Wbdo
         /// <summary>
         /// Paint/Exterior Features has no group level information <see cref="ConfigurationData.Package"/>
         /// </summary>
-        public IEnumerable<LanromexFeature> Paint => _Paint.Features?.Union(_TuTonePaint?.Features);
+        public IEnumerable<LanromexFeature> Paint => _Paint.Features?.Union(_TuTonePaint?.Features ?? []);
 
         /// <summary>
         /// Trim/Interior Features has no group level information <see cref="ConfigurationData.Package"/>
