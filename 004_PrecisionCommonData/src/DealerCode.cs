@@ -39,10 +39,9 @@ namespace Precision.Common.Data
 
         public override bool Equals(object obj)
         {
-            // Equality compares only hash codes. Two DealerCodes with different fields but
-            // colliding string hashes count as equal, and so does any other object type with the
-            // same hash. A null argument matches only a hash of 0.
-            return GetHashCode() == (obj?.GetHashCode() ?? 0);
+            // Equality compares the fields the hash is built from, so DealerId is ignored here too.
+            return obj is DealerCode other && Code == other.Code && DivisionCode == other.DivisionCode
+                && Country == other.Country && RegionCode == other.RegionCode && ZoneCode == other.ZoneCode;
         }
 
         public string SalesCode

@@ -38,8 +38,9 @@ namespace Precision.Common.Data
 		{
 			if (command.CommandText.Contains(NO_LOCK_TAG))
 			{
-				// Matches only a single-part name such as "[Orders]", not schema-qualified names.
-				Regex rg = new Regex("(FROM|JOIN)\\s+\\[?\\w+\\]?", RegexOptions.IgnoreCase);
+				// Matches the whole name, single-part such as "[Orders]" or schema-qualified such as
+				// "[dbo].[Orders]".
+				Regex rg = new Regex("(FROM|JOIN)\\s+(\\[?\\w+\\]?\\.)*\\[?\\w+\\]?", RegexOptions.IgnoreCase);
 
 				string result = rg.Replace(command.CommandText, "$& WITH (NOLOCK)");
 

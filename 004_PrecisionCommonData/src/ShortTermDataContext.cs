@@ -238,9 +238,8 @@ namespace Precision.Common.Data
                     // Clean alters tracked state on this context so the repeated save can succeed;
                     // it must run before the retry, or the same failure would repeat.
                     SQLExceptionCleaner.Clean(this);
-                    // Retries by calling itself, so a save that keeps hitting a fixable error
-                    // recurses with no limit. Each retry blocks on .Result inside an async method.
-                    return SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken).Result;
+                    // Retried once; a save that still fails throws its DbUpdateException.
+                    return await base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
 
                 }
                 // A bare throw keeps the original DbUpdateException and its stack when the error

@@ -159,7 +159,7 @@ namespace Precision.Common.Data
 			shortCode ??= "??";
 			// Union also drops duplicate options already in the list; "??" is added when the key
 			// has no matching reframing code.
-			order.Options = String.Join(",", order.Options.Split(",").Union(new[] { shortCode }));
+			order.Options = String.Join(",", order.Options.Split(",", StringSplitOptions.RemoveEmptyEntries).Union(new[] { shortCode }));
 		}
 
 		/// <summary>

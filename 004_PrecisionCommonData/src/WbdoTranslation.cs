@@ -58,12 +58,11 @@ public class WbdoTranslation
 	}
 
 	/// <summary>
-	/// Equality compares hash codes only, so any two objects whose WersCode plus ConcepCode give
-	/// the same hash count as equal, whatever their type.
+	/// Two translations are equal when their WersCode and ConcepCode are.
 	/// </summary>
 	public override bool Equals(object obj)
 	{
-		return obj != null && obj.GetHashCode() == this.GetHashCode();
+		return obj is WbdoTranslation other && WersCode == other.WersCode && ConcepCode == other.ConcepCode;
 	}
 
 	public override int GetHashCode()
