@@ -384,9 +384,9 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
     {
         decimal supplyAdjustment = ft.OverstockPercentage * ft.DemandScore * -1m;
 
-        // This tests the calculator-wide region sales, but scales by the item's own region sales.
+        // Region sales below the basis scale the adjustment down, as for the turn rate adjustment.
         if (SumOfRegionSalesTotal < Inputs.OverstockSupplyAdjustment_RegionSalesQuantityBasis)
-            supplyAdjustment = supplyAdjustment * ft.RegionSalesTotal / Inputs.OverstockSupplyAdjustment_RegionSalesQuantityBasis;
+            supplyAdjustment = supplyAdjustment * SumOfRegionSalesTotal / Inputs.OverstockSupplyAdjustment_RegionSalesQuantityBasis;
 
         return supplyAdjustment * Inputs.OverstockSupplyAdjustment_ScalingFactor;
     }
