@@ -48,6 +48,7 @@ INSERT INTO vwDealerVehicles VALUES (1,'12345','Dealer One','USA','NE','F-150','
     (1,'54321','Dealer One','USA','NE','Navigator','Navigator|2025',0,0,0,'L');
 INSERT INTO ValteFen_Category_Sort VALUES ('Body','01','01'), ('Pep','02','02'), ('Paint','03','03'), ('Entity','04','04');
 INSERT INTO Vehicle_Name VALUES ('F150','F-150','F150');
+INSERT INTO Vehicle_Specialty VALUES ('F-150','Lariat','Body','W1F');
 INSERT INTO VIN_Template VALUES ('F-150','Tow Pkg','Tow'), ('Ranger','Tow Pkg','Tow');
 INSERT INTO ValteFen_PTGrouping_Lookup VALUES ('F-150','W1E','300A','G');
 INSERT INTO ValteFen_Replacement_IYST (Vehicle, OldValue, NewValue, ConcepCode) VALUES ('F-150','XLT 4x4','XLT 4x4','W2L.P/G|H'), ('F-150','Lariat 4x4','Lariat 4x4','W3L.P/G|L');");
@@ -216,6 +217,11 @@ CREATE TRIGGER NoValteFen BEFORE INSERT ON vwPosh_ValteFen_Detail BEGIN SELECT R
         using (var db = new DemoDb(false))
         {
             Assert.True(db.ValteFenProgress.Single().Imported);
+            // The Lariat specialty's rows point at its own family totals.
+            var lariat = db.ValteFenDetails.Where(x => x.VehicleName == "F-150|Lariat" && x.FamilySegmentTotalIndex >= 0).ToArray();
+            Assert.NotEmpty(lariat);
+            Assert.Empty(lariat.Where(x => !db.FamilyTotals.Any(t => t.VehicleName == x.VehicleName && t.SegmentTotalID == x.FamilySegmentTotalIndex && t.FamilySegment == x.FamilySegment)));
+            Assert.DoesNotContain(lariat, x => x.Category == "Body" && x.CategoryCode != "W1F");
             // The exports' own queries, as ExportVinData and ExportValteFenSalesData filter them.
             var vins = await db.VinExports.Where(x => new[] { -1 }.Contains(x.DealerID)).OrderBy(x => x.VIN).ToArrayAsync();
             Assert.Equal(new[] { "1FT001", "1FT002" }, vins.Select(x => x.VIN));

@@ -4,6 +4,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using ValteFen.Compiler;
 using ValteFen.Compiler.Data;
+using ValteFen.Compiler.Fabrication;
+using ValteFen.Compiler.Standardizations;
 using Xunit;
 
 namespace Posh.Tests;
@@ -92,6 +94,46 @@ INSERT INTO vwDealerVehicles VALUES (1,'D1','Dealer One','USA','NE','F-150','F-1
         Assert.All(new[] { "Body", "Pep", "Paint" }, c => Assert.Contains(records, x => x.Category == c && x.SummaryOrDetail == "Summary"));
         Assert.NotEmpty(compiler.Journal.FamilyTotals);
         Assert.Contains(records, x => x.TargetMix != null);
+
+        // The integrity checks name the detail tables the report lacks, and a detail code
+        // without a summary is not taken for a pruned one.
+        var integrity = new DataIntegrity(compiler, F150);
+        Assert.False(integrity.All_Vital_Tables_Exist(out var missing));
+        Assert.Contains(new[] { "Body", "Options", "" }, missing);
+        records.Add(current with { CategoryCode = "W9Z", HashKey = null });
+        Assert.True(integrity.No_Codes_Pruned(out _));
+    }
+
+    [Fact]
+    public void Records_keep_value_equality_conflict_letters_whole_codes_and_body_pep_codes()
+    {
+        // A copy hashes like its original before it has a HashKey, and fingerprints keep text
+        // split across properties, and null and empty, apart.
+        var record = new ValteFenRecord { Category = "Body", CategoryCode = "W1E", SubCategory = "Pep" };
+        Assert.Single(new HashSet<ValteFenRecord> { record, record with { } });
+        Assert.NotEqual(StandardizeAddFingerprint.CreateFingerprint(record),
+            StandardizeAddFingerprint.CreateFingerprint(record with { CategoryCode = "W1", CategoryDescription = "E" }));
+        Assert.NotEqual(StandardizeAddFingerprint.CreateFingerprint(record),
+            StandardizeAddFingerprint.CreateFingerprint(record with { CategoryDescription = "" }));
+
+        // Two records with one fingerprint get letters, and an exact copy goes with its original.
+        var a = record with { DealerSalesMix = 0.1m };
+        a.HashKey = StandardizeAddFingerprint.CreateFingerprint(a);
+        var conflicts = new[] { a, a with { DealerSalesMix = 0.2m }, a with { } }.HandleConflictingRecords();
+        Assert.Equal(new char?[] { 'A', 'B' }, conflicts.Select(x => x.ConflictKey));
+
+        // Specialty and custom total codes are matched whole or skipped when missing.
+        var kept = FabricateVehicleSpecialty.SelectedSpecialtyCategories(
+            new[] { a, a with { CategoryCode = "W1" }, a with { CategoryCode = null } }, "Body", "W1E,W1F");
+        Assert.Equal(new[] { a }, kept);
+        Assert.Single(FabricateCustomTotalRows.FindChildRecords(new[] { a with { SubCategoryCode = "300A" }, a with { SubCategoryCode = null } },
+            new CustomTotalsChildrenSearchCriteria { CategoryCodes = new(), SubCategoryCodes = new() { "300A" } }));
+
+        // A body pep without its own pep takes the pep of the Pep row with its description.
+        var bodyPep = new ValteFenRecord { Category = "BodyPep", CategoryCode = "", CategoryDescription = "XLT SuperCrew (W1E)", SubCategoryCode = "Paint" };
+        var pep = new ValteFenRecord { Category = "Pep", CategoryCode = "300A", SubCategoryDescription = "XLT SuperCrew (W1E)", SubCategoryCode = "W1E" };
+        new StandardizeSetConcepCodes().Standardize(new[] { bodyPep, pep });
+        Assert.Equal("W1E-300A", bodyPep.CategoryCode);
     }
 
     [Fact]
@@ -99,13 +141,16 @@ INSERT INTO vwDealerVehicles VALUES (1,'D1','Dealer One','USA','NE','F-150','F-1
     {
         var path = Report(12.5m).Save(directory, "D1.F-150.Cur.html");
 
-        var rows = new ValteFen.Reader.RawHtmlReader(F150, path).LoadValteFensFromFile(false);
+        var reader = new ValteFen.Reader.RawHtmlReader(F150, path);
+        var rows = reader.LoadValteFensFromFile(false);
 
         Assert.Equal(7, rows.Length);
         Assert.All(rows, x => Assert.Equal("Current", x.Period));
         var second = rows.Single(x => x.SubCategoryDescription == "301A High Equipment Group");
         Assert.Equal("XLT SuperCrew (W1E)", second.CategoryDescription);
         Assert.Equal(25m, second.DealerSalesMix);
+        // The header's scheduling date has one-digit month and day.
+        Assert.Equal(new DateTime(2025, 1, 6), reader.ReportInfo.SchedulingStartDate);
     }
 
     [Fact]

@@ -7,7 +7,7 @@ namespace Posh.Tests;
 /// </summary>
 public class ValteFenReport
 {
-    readonly StringBuilder html = new("<html><body><div class='coverPage noBorders'><div class='reportInfo'>D1</div><div class='reportInfo'>Mix</div><div class='reportInfo'>Scheduling 01/06/2025</div><div class='reportInfo'>x</div><div class='reportInfo'>01/05/2025</div></div>");
+    readonly StringBuilder html = new("<html><body><div class='coverPage noBorders'><div class='reportInfo'>D1</div><div class='reportInfo'>Mix</div><div class='reportInfo'>Scheduling 1/6/2025</div><div class='reportInfo'>x</div><div class='reportInfo'>01/05/2025</div></div>");
     int tables;
 
     /// <summary>

@@ -234,7 +234,7 @@ public class DataIntegrity
             _compiler.ValteFenRecords.Select(x => (x.SummaryOrDetail, x.Category, x.SubCategory)).Distinct();
 
         (string Category, string SubCategory)[] detailsMissing = ((new[] { "Body", "BodyPep", "Pep" })
-            .Join(new[] { "Body", "Pep", "Paint", "Options", "Trim" }, c => c, s => s, (c, s) => (Category: c, SubCategory: s)))
+            .SelectMany(c => new[] { "Body", "Pep", "Paint", "Options", "Trim" }, (c, s) => (Category: c, SubCategory: s)))
             .GroupJoin(vehicleTables.Where(x => x.SummaryOrDetail == "Detail").Select(x => (x.Category, x.SubCategory)),
                 g => g, t => t, (g, matches) => new { g, matches })
             .SelectMany(a => a.matches.DefaultIfEmpty(), (a, t) => new { a, t }).Where(a => a.t == default((string Category, string SubCategory)))
@@ -276,16 +276,13 @@ public class DataIntegrity
             })
             .Select(fts =>
             {
-                // Paint summaries are left out here, but Paint details are still collected below,
-                // so any Paint detail code shows up in the symmetric difference unless no Paint
-                // details exist for that period.
+                // Paint summaries are left out here, so Paint codes are never reported.
                 HashSet<string?> codesInSummary = fts.Where(x => x.SummaryOrDetail == "Summary" && x.Category != "Paint").Select(x => x.CategoryCode).ToHashSet();
                 HashSet<string?> codesInDetail = fts.Where(x => x.SummaryOrDetail == "Detail").Select(x => x.CategoryCode).ToHashSet();
-                // The symmetric difference keeps codes found on only one side, so a summary with
-                // no details and a detail with no summary both fail. With summary {A,B} and detail
-                // {B,C} the result is {A,C}.
-                codesInDetail.SymmetricExceptWith(codesInSummary);
-                return (fts.Key.Period, fts.Key.Category, codesInDetail.StringJoin(","));
+                // Only summary codes without details fail. With summary {A,B} and detail {B,C}
+                // the result is {A}.
+                codesInSummary.ExceptWith(codesInDetail);
+                return (fts.Key.Period, fts.Key.Category, codesInSummary.StringJoin(","));
             })
             .Where(x => x.Item3.Length > 0)
             .ToArray();

@@ -19,7 +19,7 @@ public static class MD5Hash
     /// <returns>The hash-ed string of the byte array.</returns>
     public static string ComputeHash(byte[] serializedBytes)
     {
-        var hashedByteArray = MD5.Create().ComputeHash(serializedBytes);
+        var hashedByteArray = MD5.HashData(serializedBytes);
 
         _hashStringBuilder.Clear();
         for (var i = 0; i < hashedByteArray.Length; i++)
@@ -52,8 +52,7 @@ public static class MD5Hash
                                  {
                                      var propertyValue = getProperty(obj);
 
-                                     // The value transform is skipped for null members, and a null
-                                     // value contributes nothing to the hash.
+                                     // The value transform is skipped for null members.
                                      return propertyValue is null ? null : getValue(propertyValue);
                                  }));
 
@@ -76,10 +75,15 @@ public static class MD5Hash
 
                         if (value is not null)
                         {
-                            // Values are written back to back with no separator, so "ab"+"c" and
-                            // "a"+"bc" give the same hash.
                             sw.Write(value);
                         }
+                        else
+                        {
+                            sw.Write('\0');
+                        }
+                        // Each value ends in a separator, so "ab"+"c" and "a"+"bc" give different
+                        // hashes, and a null value, marked above, differs from an empty one.
+                        sw.Write('\u001F');
                     }
                 }
 

@@ -292,9 +292,8 @@ public class ValteFenCompiler
         }
         catch (Reader.MalformedHtmlFileException ex)
         {
-            // Whether the file is a Pre or Cur report is judged only from "Pre" appearing anywhere
-            // in the file path.
-            if (file.Contains("Pre", StringComparison.OrdinalIgnoreCase))
+            // The reader takes the period from the file name's third part.
+            if (reader.Period == "Previous")
             {
                 Progress.Message = "Malformed Pre Report: " + ex.Message;
             }

@@ -8,8 +8,8 @@ namespace ValteFen.Reader
         {
             for (var i = 0; i < r.Length; i++)
             {
-                // Stops at the first null, so any later cells are left uncleaned.
-                if (r[i] == null) return;
+                // A null cell is skipped, and the cells after it are still cleaned.
+                if (r[i] == null) continue;
                 // Only one pass is made, so three or more spaces in a row are not fully collapsed.
                 r[i] = r[i].Replace("&nbsp;", " ").Replace("  ", " ").Replace("%", "").Trim();
             }

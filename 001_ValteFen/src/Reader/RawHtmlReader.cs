@@ -407,7 +407,7 @@ namespace ValteFen.Reader
           Dealer = headers[0];
           ReportName = headers[1];
 
-          var dateFormat = isInUS ? "MM/dd/yyyy" : "dd/MM/yyyy";
+          var dateFormat = isInUS ? "M/d/yyyy" : "d/M/yyyy";
           var schedulingHeader = headers.FirstOrDefault(x => x.Contains("Scheduling", StringComparison.OrdinalIgnoreCase)) ?? string.Empty;
           // Takes the first date-like text in the scheduling header; whether day or month comes
           // first is settled by dateFormat.

@@ -27,7 +27,7 @@ public class ValteFenReportInfo
 
             // The same slash date reads differently by locale: "03/04/2024" is March 4 in the US
             // and April 3 otherwise.
-            var dateFormat = isInUS ? "MM/dd/yyyy" : "dd/MM/yyyy";
+            var dateFormat = isInUS ? "M/d/yyyy" : "d/M/yyyy";
 
             var schedulingLine = headers.FirstOrDefault(x => x.Contains("Scheduling", StringComparison.OrdinalIgnoreCase));
             // Takes the first date-shaped text on the first line mentioning "Scheduling"; with no

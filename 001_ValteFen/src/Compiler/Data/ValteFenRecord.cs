@@ -257,11 +257,11 @@ public record ValteFenRecord
     /// <summary>
     /// The hash uses only HashKey when it is set. HashKey has a public setter, so changing it while
     /// the record sits in a hash set or dictionary key leaves the entry unreachable. With HashKey
-    /// null, the base implementation supplies the value instead.
+    /// null, every record hashes alike, so records that are equal by value still hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return HashKey?.GetHashCode() ?? base.GetHashCode();
+        return HashKey?.GetHashCode() ?? 0;
     }
 
     /// <summary>

@@ -53,7 +53,7 @@ public class FabricateCustomTotalRows: IFabricator, IJournalAware
                     x => CreateValteFenRecord(family, row, x.ToArray()))
                     .ToArray();
 
-                rows.AddRange(usableRows);
+                rows.AddRange(usableRows.Where(x => x != null));
             }
         }
 
@@ -110,15 +110,15 @@ public class FabricateCustomTotalRows: IFabricator, IJournalAware
         var filteredRecords = recordsToSearch.AsEnumerable();
 
         // An empty code list adds no filter. The match is a substring test, so code "A1" also
-        // matches "A12".
+        // matches "A12"; a record without a code matches none.
         if (criteria.CategoryCodes.Any())
         {
-            filteredRecords = filteredRecords.Where(x => criteria.CategoryCodes.Any(code => x.CategoryCode.Contains(code)));
+            filteredRecords = filteredRecords.Where(x => criteria.CategoryCodes.Any(code => x.CategoryCode?.Contains(code) == true));
         }
 
         if (criteria.SubCategoryCodes.Any())
         {
-            filteredRecords = filteredRecords.Where(x => criteria.SubCategoryCodes.Any(code => x.SubCategoryCode.Contains(code)));
+            filteredRecords = filteredRecords.Where(x => criteria.SubCategoryCodes.Any(code => x.SubCategoryCode?.Contains(code) == true));
         }
 
         return filteredRecords.ToArray();
@@ -152,7 +152,7 @@ public class FabricateCustomTotalRows: IFabricator, IJournalAware
             }).SetFamilyFields().ToArray();
 
         // If aggregation yields nothing, First throws, the warning is logged, and null is
-        // returned. That null then goes into the caller's row list.
+        // returned, which the caller leaves out of its row list.
         try
         {
             var result = combined.First() ;

@@ -35,19 +35,19 @@ public static class FabricateVehicleSpecialty
     }
 
     /// <summary>
-    /// Drops rows whose category or subcategory equals the given category but whose code is not in
-    /// codes.
+    /// Drops rows whose category or subcategory equals the given category but whose code is not one
+    /// of the comma-separated codes.
     /// </summary>
     public static ValteFenRecord[] SelectedSpecialtyCategories(ValteFenRecord[] records, string category, string codes)
     {
         var select1 = records
             .Where(x => x.Category == category)
-            .Where(x => !codes.Contains(x.CategoryCode))
+            .Where(x => !codes.Split(',').Contains(x.CategoryCode))
             .ToArray();
 
         var select2 = records
             .Where(x => x.SubCategory == category)
-            .Where(x => !codes.Contains(x.SubCategoryCode))
+            .Where(x => !codes.Split(',').Contains(x.SubCategoryCode))
             .ToArray();
 
         var select = select1
@@ -68,7 +68,7 @@ public static class FabricateVehicleSpecialty
                 x.CategoryCode.IsNotNullOrWhiteSpace() &&
                 x.SubCategory is not ("Paint" or "Trim" or "Options") &&
                 x.SummaryOrDetail == "Detail" &&
-                config.CategoryCodes.Contains(x.CategoryCode))
+                config.CategoryCodes.Split(',').Contains(x.CategoryCode))
             .GroupBy(x => x.SubCategory)
             .Select(x => new { Category = x.Key, Codes = x.Select(x => x.SubCategoryCode).Distinct().StringJoin(",") })
             .ToArray())

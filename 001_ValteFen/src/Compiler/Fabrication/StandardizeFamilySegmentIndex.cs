@@ -55,9 +55,8 @@ namespace ValteFen.Compiler.Fabrication
 			var ftsBySegments = source.GroupBy(x => x.FamilySegment);
 			foreach (var ftsBySegment in ftsBySegments)
 			{
-				// The lookup here searches all totals by family segment alone, not the
-				// vehicle-filtered map above, so a segment of another vehicle can supply the ID.
-				var thisSegment = ftTotals.FirstOrDefault(x => x.FamilySegment == ftsBySegment.Key);
+				// The vehicle-filtered map above, so a segment of another vehicle never supplies the ID.
+				int? thisSegment = ftsBySegment.Key != null && totalsForVehicle.TryGetValue(ftsBySegment.Key, out var segmentTotalID) ? segmentTotalID : null;
 				foreach (var ft in ftsBySegment)
 				{
 					// Only summary rows of excluded body codes are cleared; detail rows with those
@@ -74,7 +73,7 @@ namespace ValteFen.Compiler.Fabrication
 						ft.MarketArea_Heat = null;
 						continue;
 					}
-					ft.FamilySegmentTotalIndex = thisSegment?.SegmentTotalID ?? -2;
+					ft.FamilySegmentTotalIndex = thisSegment ?? -2;
 				}
 			}
 		}

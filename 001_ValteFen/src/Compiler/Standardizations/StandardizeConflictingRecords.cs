@@ -36,7 +36,11 @@ namespace ValteFen.Compiler.Standardizations
 
                 // Exact duplicates by ValteFenComparer collapse here; only groups left with more
                 // than one distinct record get letters.
-                ValteFenRecord[] uniqueEntries = group.Distinct(new ValteFenComparer()).ToArray();
+                var comparer = new ValteFenComparer();
+                ValteFenRecord[] uniqueEntries = group.Distinct(comparer).ToArray();
+                // Each exact copy with the record it copies, taken before relettering changes them.
+                var copies = group.Where(x => !uniqueEntries.Contains(x, ReferenceEqualityComparer.Instance))
+                    .Select(x => (Copy: x, Original: uniqueEntries.First(u => comparer.Equals(u, x)))).ToArray();
 
                 remainingCnt += uniqueEntries.Length;
                 if (uniqueEntries.Length > 1)
@@ -54,6 +58,12 @@ namespace ValteFen.Compiler.Standardizations
                         // record gets a distinct HashKey.
                         item.HashKey = StandardizeAddFingerprint.CreateFingerprint(item);
                         sameFingerprint++;
+                    }
+                    // Copies take their original's letter and key, so they collapse with it below.
+                    foreach (var (copy, original) in copies)
+                    {
+                        copy.ConflictKey = original.ConflictKey;
+                        copy.HashKey = original.HashKey;
                     }
                 }
             }

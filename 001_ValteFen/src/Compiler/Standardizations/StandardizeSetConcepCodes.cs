@@ -38,8 +38,8 @@ namespace ValteFen.Compiler.Standardizations
                 .ToArray();
 
             // Runs after subcategory codes are set, since the pep lookup reads CategoryCode of Pep
-            // rows.
-            FixBodyPeps(bodyPeps);
+            // rows, which are handed in with the BodyPep rows.
+            FixBodyPeps(bodyPeps.Concat(data.Where(x => x.Category == "Pep")).ToArray());
 
             // So we don't get a weird null pointer exception on records that changed from N/A
             foreach (ValteFenRecord record in data)
@@ -135,7 +135,7 @@ namespace ValteFen.Compiler.Standardizations
                 {
                     Attributes.AppendAttribute(td, "StandardizeCode", "Failed");
                 }
-                else if (td.CategoryCode.Split("-", StringSplitOptions.RemoveEmptyEntries).Length == 1)
+                else if (td.CategoryCode.Split("-", StringSplitOptions.RemoveEmptyEntries).Length < 2)
                 {
                     Attributes.AppendAttribute(td, "StandardizeCode", "Failed");
                 }

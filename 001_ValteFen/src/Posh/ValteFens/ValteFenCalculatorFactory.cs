@@ -34,8 +34,9 @@ namespace Posh.ValteFens
                 var catGroup = categoryGroups[i];
                 var ftGroup = catGroup.ToArray();
 
-                // Looks up the summary by code only; the first match is used across segments.
-                var summary = valteFens.Where(x => x.DataFormatLevel == "Summary" && x.CategoryCode == catGroup.Key.CategoryCode).FirstOrDefault();
+                // Looks up the summary of the segment's period and category by code, so each segment
+                // uses its own totals.
+                var summary = valteFens.Where(x => x.DataFormatLevel == "Summary" && x.Period == ftGroup[0].Period && x.Category == ftGroup[0].Category && x.CategoryCode == catGroup.Key.CategoryCode).FirstOrDefault();
                 if (summary == null)
                 {
                     // With no summary, a blank record supplies the parent totals.
