@@ -37,8 +37,8 @@ public class SlackCachedMessage
         if (layout.Count == 0)
             throw new InvalidOperationException("You must call Initialize before calling AddOrCreateMainMessage");
 
-        // A thread started more than 20 hours ago is dropped so the next call posts a fresh main message,
-        // which gives roughly one main thread a day.
+        // A thread started more than 20 hours ago is dropped so the next call posts a fresh main
+        // message, which gives roughly one main thread a day.
         if (DateTime.Now.Subtract(lastRan).TotalHours > 20) ThreadId = null;
 
         if (ThreadId == null)
