@@ -40,14 +40,15 @@ public static class FabricateVehicleSpecialty
     /// </summary>
     public static ValteFenRecord[] SelectedSpecialtyCategories(ValteFenRecord[] records, string category, string codes)
     {
+        var codeList = codes?.Split(',');
         var select1 = records
             .Where(x => x.Category == category)
-            .Where(x => !codes.Split(',').Contains(x.CategoryCode))
+            .Where(x => !codeList.Contains(x.CategoryCode))
             .ToArray();
 
         var select2 = records
             .Where(x => x.SubCategory == category)
-            .Where(x => !codes.Split(',').Contains(x.SubCategoryCode))
+            .Where(x => !codeList.Contains(x.SubCategoryCode))
             .ToArray();
 
         var select = select1
@@ -62,13 +63,14 @@ public static class FabricateVehicleSpecialty
     {
         // For each secondary subcategory used by selected detail rows, keeps only the codes those
         // rows use.
+        var selectedCodes = config.CategoryCodes?.Split(',');
         foreach (var group in records
             .ToArray()
             .Where(x =>
                 x.CategoryCode.IsNotNullOrWhiteSpace() &&
                 x.SubCategory is not ("Paint" or "Trim" or "Options") &&
                 x.SummaryOrDetail == "Detail" &&
-                config.CategoryCodes.Split(',').Contains(x.CategoryCode))
+                selectedCodes.Contains(x.CategoryCode))
             .GroupBy(x => x.SubCategory)
             .Select(x => new { Category = x.Key, Codes = x.Select(x => x.SubCategoryCode).Distinct().StringJoin(",") })
             .ToArray())
