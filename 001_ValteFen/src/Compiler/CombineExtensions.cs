@@ -11,8 +11,7 @@ namespace ValteFen.Compiler
     {
         public static CombineActions.ActionsBuilder Configure(this IEnumerable<ValteFenRecord> valteFens)
         {
-            var data = new CombineActions.ActionsBuilder().With(valteFens);
-            return data;
+            return new CombineActions.ActionsBuilder().With(valteFens);
         }
 
         /// <summary>
@@ -28,18 +27,18 @@ namespace ValteFen.Compiler
                 .Build();
         }
 
-        public static ValteFenRecord[] Aggregate(this CombineActions _actions)
+        public static ValteFenRecord[] Aggregate(this CombineActions actions)
         {
             var results = new List<ValteFenRecord>();
             // Each chunk is combined on its own, so mix totals never span chunks.
-            foreach (var chunk in _actions.ChunkValteFens(_actions.Records).ToArray())
+            foreach (var chunk in actions.ChunkValteFens(actions.Records).ToArray())
             {
                 //Combine ValteFens
                 ValteFenRecord[] combined = chunk.CombineValteFens(
-                    _actions.GroupValteFensBy,
-                    _actions.GroupTotalsBy,
-                    _actions.JoinTotals,
-                    _actions.AlterValteFen);
+                    actions.GroupValteFensBy,
+                    actions.GroupTotalsBy,
+                    actions.JoinTotals,
+                    actions.AlterValteFen);
 
                 results.AddRange(combined);
             }

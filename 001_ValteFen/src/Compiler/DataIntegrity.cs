@@ -60,8 +60,8 @@ public class DataIntegrity
         string[][] missing = _compiler.ValteFenRecords.Where(x =>
                 x.CategoryCode.IsNullOrEmpty() &&
                 x.Period != "Combined" &&
-                !x.HasAttribute("IYST_NoCode") &&
-                x.HasAttribute("StandardizeCode", "Failed"))
+                !x.HasAttribute(Attributes.IYST_NoCode) &&
+                x.HasAttribute(Attributes.StandardizeCode, Attributes.Failed))
             .GroupBy(x => new
             {
                 Key = (x.CategoryCode.IsNullOrEmpty() ? x.Category : x.SubCategory),
@@ -127,12 +127,12 @@ public class DataIntegrity
         };
 
         // Combined-period rows and rows marked IYST_NoCode are exempt from the format checks.
-        ValteFenRecord[] fts = _compiler.ValteFenRecords.Where(x => x.Period != "Combined").Where(x => !x.HasAttribute("IYST_NoCode")).ToArray();
+        ValteFenRecord[] fts = _compiler.ValteFenRecords.Where(x => x.Period != "Combined").Where(x => !x.HasAttribute(Attributes.IYST_NoCode)).ToArray();
 
         // Check Category entries
         var s = new HashSet<string>();
         IEnumerable<string> entitiesList = fts.Where(x => x.Category == "Entity").Where(x =>
-                x.CategoryCode.IsNotNullOrEmpty() && !Regex.IsMatch((string)x.CategoryCode!, @"^[A-Z][0-9][A-Z0-9]\.[A-Z0-9]\/[A-Z0-9](\|[A-Z])?$"))
+                x.CategoryCode.IsNotNullOrEmpty() && !Regex.IsMatch(x.CategoryCode, @"^[A-Z][0-9][A-Z0-9]\.[A-Z0-9]\/[A-Z0-9](\|[A-Z])?$"))
             .Select(x =>
                 string.Join('~', "Entity", x.CategoryCode, x.CategoryDescription, x.RawCategoryDescription))
             .Distinct();
@@ -140,7 +140,7 @@ public class DataIntegrity
 
         // Check SubCategory entries
         entitiesList = fts.Where(x => x.SubCategory == "Entity").Where(x =>
-                x.SubCategoryCode.IsNotNullOrEmpty() && !Regex.IsMatch((string)x.SubCategoryCode!, @"^[A-Z][0-9][A-Z0-9]\.[A-Z0-9]\/[A-Z0-9](\|[A-Z])?$"))
+                x.SubCategoryCode.IsNotNullOrEmpty() && !Regex.IsMatch(x.SubCategoryCode, @"^[A-Z][0-9][A-Z0-9]\.[A-Z0-9]\/[A-Z0-9](\|[A-Z])?$"))
             .Select(x =>
                 string.Join('~', "Entity", x.SubCategoryCode, x.SubCategoryDescription, x.RawSubCategoryDescription))
             .Distinct();
@@ -149,14 +149,14 @@ public class DataIntegrity
         // Powertrain codes use only the short tail of the Entity pattern, which is one character,
         // a slash and one character, with an optional "|X" suffix.
         entitiesList = fts.Where(x => x.Category == "Powertrain")
-            .Where(x => x.CategoryCode.IsNotNullOrEmpty() && !Regex.IsMatch((string)x.CategoryCode!, @"^[A-Z0-9]\/[A-Z0-9](\|[A-Z])?$"))
+            .Where(x => x.CategoryCode.IsNotNullOrEmpty() && !Regex.IsMatch(x.CategoryCode, @"^[A-Z0-9]\/[A-Z0-9](\|[A-Z])?$"))
             .Select(x =>
                 string.Join('~', "Powertrain", x.CategoryCode, x.CategoryDescription, x.RawCategoryDescription))
             .Distinct();
         s.UnionWith(entitiesList);
 
         entitiesList = fts.Where(x => x.SubCategory == "Powertrain").Where(x =>
-                x.SubCategoryCode.IsNotNullOrEmpty() && !Regex.IsMatch((string)x.SubCategoryCode!, @"^[A-Z0-9]\/[A-Z0-9](\|[A-Z])?$"))
+                x.SubCategoryCode.IsNotNullOrEmpty() && !Regex.IsMatch(x.SubCategoryCode, @"^[A-Z0-9]\/[A-Z0-9](\|[A-Z])?$"))
             .Select(x =>
                 string.Join('~', "Powertrain", x.SubCategoryCode, x.SubCategoryDescription, x.RawSubCategoryDescription))
             .Distinct();
@@ -166,7 +166,7 @@ public class DataIntegrity
         // format-checked.
         entitiesList = fts.Where(x => x.Category == "BodyPep")
             .Where(x => x.CategoryCode.IsNotNullOrEmpty() &&
-                        !Regex.IsMatch((string)x.CategoryCode!, @"^[A-Z][0-9][A-Z0-9]-\d{3}[ABCD]$"))
+                        !Regex.IsMatch(x.CategoryCode, @"^[A-Z][0-9][A-Z0-9]-\d{3}[ABCD]$"))
             .Select(x => string.Join('~', "BodyPep", x.CategoryCode, x.CategoryDescription,
                 x.RawCategoryDescription)).Distinct();
         s.UnionWith(entitiesList);

@@ -127,7 +127,7 @@ namespace ValteFen.Compiler
         /// This caches the reflected types for the whole process; the static field is unguarded, so
         /// concurrent first calls may each scan the assembly.
         /// </summary>
-        private static Type[] services { get; set; }
+        private static Type[] ServiceTypes { get; set; }
 
         /// <summary>
         /// Any IFabricators or IStandardizations declared within this assembly will be registered - 
@@ -152,9 +152,9 @@ namespace ValteFen.Compiler
         }
         private static Type[] GetAllServices()
         {
-            if(services == null)
+            if(ServiceTypes == null)
             {
-                var ThisAssembley = System.Reflection.Assembly.GetExecutingAssembly();
+                var thisAssembly = System.Reflection.Assembly.GetExecutingAssembly();
 
                 Type fabricatorType = typeof(Fabrication.IFabricator);
                 Type standardizationType = typeof(IStandardization);
@@ -166,10 +166,10 @@ namespace ValteFen.Compiler
                     return (fabricatorType.IsAssignableFrom(t) || standardizationType.IsAssignableFrom(t)) && !t.IsInterface && !t.IsAbstract;
                 }
 
-                services = ThisAssembley.GetTypes().Where(IsFabricatorOrStandardization).ToArray();
+                ServiceTypes = thisAssembly.GetTypes().Where(IsFabricatorOrStandardization).ToArray();
             }
 
-            return services;
+            return ServiceTypes;
         }
 
         public static short? ToNullIfZero(this short? value)
@@ -219,11 +219,9 @@ namespace ValteFen.Compiler
             // Null is returned instead of dividing by zero when nothing qualifies.
             if (weight.Length == 0) return null;
 
-            var count2 = weight.Sum(x => x.cnt);
+            var totalCount = weight.Sum(x => x.cnt);
 
-            var avg2 = weight.Sum(x => x.cnt * x.avg) / count2;
-
-            return avg2;
+            return weight.Sum(x => x.cnt * x.avg) / totalCount;
         }
 
 

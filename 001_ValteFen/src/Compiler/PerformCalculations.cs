@@ -1,7 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
+using ValteFen.Compiler.Data;
+using ValteFen.Compiler.Standardizations;
 
 namespace ValteFen.Compiler {
-	public class PerformCalculations : ValteFen.Compiler.Standardizations.IStandardization, ValteFen.Compiler.Data.IJournalAware {
+	public class PerformCalculations : IStandardization {
 		public enum TrgMixFx {
 			Fx_1_DS = 0,
 			Fx_2_MS = 1,
@@ -9,25 +12,25 @@ namespace ValteFen.Compiler {
 			Fx_4_MI = 3,
 		}
 		
-		private System.Collections.Generic.IReadOnlyList<ValteFen.Compiler.Data.ValteFen_FamilySegmentTotal> _familyTotals;
+		private IReadOnlyList<ValteFen_FamilySegmentTotal> _familyTotals;
 		
 		public string[] MustRunBefore {
-			get { return System.Array.Empty<string>(); }
+			get { return Array.Empty<string>(); }
 		}
 		
 		public string[] MustRunAfter {
-			get { return System.Array.Empty<string>(); }
+			get { return Array.Empty<string>(); }
 		}
 		
-		public PerformCalculations(ValteFen.Compiler.Data.Journal journal) {
+		public PerformCalculations(Journal journal) {
 			_familyTotals = journal.FamilyTotals;
 		}
 		
-		public ValteFen.Compiler.Data.ValteFenRecord[] Standardize(ValteFen.Compiler.Data.ValteFenRecord[] data) {
+		public ValteFenRecord[] Standardize(ValteFenRecord[] data) {
 			return Calculate(data, _familyTotals);
 		}
 		
-		public static ValteFen.Compiler.Data.ValteFenRecord[] Calculate(ValteFen.Compiler.Data.ValteFenRecord[] valteFens, System.Collections.Generic.IReadOnlyList<ValteFen.Compiler.Data.ValteFen_FamilySegmentTotal> totals) {
+		public static ValteFenRecord[] Calculate(ValteFenRecord[] valteFens, IReadOnlyList<ValteFen_FamilySegmentTotal> totals) {
 			foreach (var ft in valteFens) {
 				// -1 marks a line with no family segment total; such lines are left unchanged.
 				if (ft.FamilySegmentTotalIndex == -1) {
@@ -42,13 +45,13 @@ namespace ValteFen.Compiler {
 				ft.MarketArea_Heat = ft.MarketAreaInventoryMix.GetValueOrDefault() - ft.MarketAreaSalesMix.GetValueOrDefault();
 				ft.Region_Heat = ft.RegionInventoryMix - ft.RegionSalesMix;
 				ft.TargetMix = CalculateTargetMix(ft, total);
-				ft.Attributes = Attributes.JoinAttribute(ft, "TgtMixFx", DetermineFormula(ft, total).ToString());
+				ft.Attributes = ft.JoinAttribute(Attributes.TargetMixFormula, DetermineFormula(ft, total).ToString());
 			}
 			
 			return valteFens;
 		}
 		
-		public static System.Nullable<decimal> CalculateTargetMix(ValteFen.Compiler.Data.ValteFenRecord ft, ValteFen.Compiler.Data.ValteFen_FamilySegmentTotal totals) {
+		public static decimal? CalculateTargetMix(ValteFenRecord ft, ValteFen_FamilySegmentTotal totals) {
 			const int percent = 100;
 			// Volume cutoff for both formula choice and weights: 100 for summary lines, 40 for
 			// anything else. DetermineFormula repeats this, so the two must stay in step.
@@ -90,7 +93,7 @@ namespace ValteFen.Compiler {
 			return Extensions.RoundIfNotNull(targetMix, 3) / percent;
 		}
 		
-		public static ValteFen.Compiler.PerformCalculations.TrgMixFx DetermineFormula(ValteFen.Compiler.Data.ValteFenRecord ft, ValteFen.Compiler.Data.ValteFen_FamilySegmentTotal totals) {
+		public static TrgMixFx DetermineFormula(ValteFenRecord ft, ValteFen_FamilySegmentTotal totals) {
 			int threshold = ft.SummaryOrDetail == "Summary" ? 100 : 40;
 			
 			if (totals.DealerSalesTotal > threshold) {

@@ -50,9 +50,9 @@ public static class SummaryExtensions
         }
         // Only the top-ranked group's records are returned. The other categories are used only in
         // the log text.
-        var i = sumByCategory.First();
+        var top = sumByCategory.First();
 
-        log.Information("Creating Table Using: {SubCategory} based on RegionInventoryTotals:{totals}", i.cat, realCategories);
-        return i.Records;
+        log.Information("Creating Table Using: {SubCategory} based on RegionInventoryTotals:{totals}", top.cat, realCategories);
+        return top.Records;
     }
 }

@@ -86,7 +86,7 @@ public class ValteFenCompiler
     {
         // Standardizers can alter Raw Data
 
-        ValteFenRecord[] results = valteFenRecords
+        return valteFenRecords
 
             // Attentions:
             //      There are more than 1 single standardizer which transforms the RAW Data such that OriginalData of the records
@@ -151,8 +151,6 @@ public class ValteFenCompiler
 
             .RemoveCategoryDescriptions()
             .ToArray();
-
-        return results;
     }
 
     public virtual async Task CompileAndSaveValteFens(CancellationToken cancellationToken = default)
@@ -181,12 +179,12 @@ public class ValteFenCompiler
                     await db.SaveValteFenCustomMappings(Vehicle.DealerID, Journal.ValteFenTotalRecords, cancellationToken).ConfigureAwait(false);
                     await db.SaveIYSTLastSeen(store.GetIystForVehicle(Vehicle.VehicleName));
 
-                    var sql2 = "INSERT INTO Precision_App_Config.dbo.Table_Sync(TableName, LastUpdatedDate, DealerID, VehicleName) " +
+                    var sql = "INSERT INTO Precision_App_Config.dbo.Table_Sync(TableName, LastUpdatedDate, DealerID, VehicleName) " +
                         "VALUES ('ValteFen_Detail', GETDATE(), {0}, {1})";
 
                     // Values are passed as parameters {0} and {1}, not concatenated into the SQL
                     // text.
-                    await db.Database.ExecuteSqlRawAsync(sql2, Vehicle.DealerID, Vehicle.VehicleName);
+                    await db.Database.ExecuteSqlRawAsync(sql, Vehicle.DealerID, Vehicle.VehicleName);
 
                     Progress.CompiledOn = DateTime.Now;
                 }
@@ -233,18 +231,18 @@ public class ValteFenCompiler
             return;
         }
 
-        var a = ValteFenRecords.ToArray();
+        var fromFile = ValteFenRecords.ToArray();
 
         // Each record is compiled from a shallow `with` copy. This is because standardizers modify
-        // records in place, and the untouched array `a` is still needed for the specialty pass
+        // records in place, and the untouched array `fromFile` is still needed for the specialty pass
         // below.
-        ValteFenRecords = CompileValteFens(a.Select(x => x with { }).ToArray()).ToList();
+        ValteFenRecords = CompileValteFens(fromFile.Select(x => x with { }).ToArray()).ToList();
 
         DataIntegrity.Validate(this, Vehicle);
 
         // Specialty lines start from the original file records, not from the already compiled main
         // set.
-        var specialtyRecords = CompileSpecialtyLines(a);
+        var specialtyRecords = CompileSpecialtyLines(fromFile);
 
         ValteFenRecords.AddRange(specialtyRecords);
     }

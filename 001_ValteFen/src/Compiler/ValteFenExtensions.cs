@@ -26,7 +26,7 @@ namespace ValteFen.Compiler
                 .ToArray();
         }
 
-        internal static string[] FindPeriodsWitoutCategory(this ValteFenRecord[] recordsToSearch, string category)
+        internal static string[] FindPeriodsWithoutCategory(this ValteFenRecord[] recordsToSearch, string category)
         {
             // Periods that have records but none in the given category are returned; periods with
             // no records at all never appear.

@@ -1,4 +1,3 @@
-using ValteFen.Compiler.ValteFenReader;
 using HtmlAgilityPack;
 using Newtonsoft.Json;
 using Precision.Common;
@@ -51,9 +50,9 @@ namespace ValteFen.Reader
 
     public RawHtmlReader WriteCsvFile(bool writeCsvFile)
     {
-      byte[] CreateCsvEntry(RawValteFenRow i)
+      byte[] CreateCsvEntry(RawValteFenRow row)
       {
-        var line = string.Join(",", i.Values!) + Environment.NewLine;
+        var line = string.Join(",", row.Values!) + Environment.NewLine;
         return Encoding.UTF8.GetBytes(line);
       }
 
@@ -113,7 +112,7 @@ namespace ValteFen.Reader
                 {
           // move on. get the next file name in the sequence
           var fName = $"{Path.GetFileNameWithoutExtension(filePath)}_{cnt++}.csv";
-          csvFilePath = Path.Combine(Path.GetDirectoryName(filePath)!, fName!);   
+          csvFilePath = Path.Combine(Path.GetDirectoryName(filePath)!, fName);   
       }
       }
 
@@ -208,7 +207,7 @@ namespace ValteFen.Reader
 
       // Per-file values are set once here; each level below copies them with "with" and adds its
       // own fields.
-      var partRecord_File = new Compiler.Data.ValteFenRecord
+      var fileRecord = new Compiler.Data.ValteFenRecord
       {
         DealerID = vehicle.DealerID,
         DealerCode = vehicle.DealerCode,
@@ -219,7 +218,7 @@ namespace ValteFen.Reader
 
       while (queue.TryDequeue(out var sectionTable))
       {
-        var partCategories = partRecord_File with
+        var sectionRecord = fileRecord with
         {
           Category = sectionTable.Category,
           SubCategory = sectionTable.SubCategory,
@@ -231,7 +230,7 @@ namespace ValteFen.Reader
           {
             // Values are read by fixed column position; indexes 8 and 9 are never read, and a row
             // with fewer than 26 cells throws IndexOutOfRange.
-            yield return partCategories with
+            yield return sectionRecord with
             {
               RawCategoryDescription = valteFenRow.Values![0],
               CategoryDescription = valteFenRow.Values![0],

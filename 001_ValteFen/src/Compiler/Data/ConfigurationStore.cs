@@ -71,8 +71,7 @@ namespace ValteFen.Compiler.Data
 
         internal static CodesToExcludeFromBodySummary[] LoadCodesToExcludeFromBodySummary(this LocalDbContext db)
         {
-            var result = db.ExcludeFromBodySummary.FromSqlRaw("SELECT * FROM Precision_App_Config.dbo.ValteFen_CodesToExcludeFromBodySummary").AsNoTracking().ToArray();
-            return result;
+            return db.ExcludeFromBodySummary.FromSqlRaw("SELECT * FROM Precision_App_Config.dbo.ValteFen_CodesToExcludeFromBodySummary").AsNoTracking().ToArray();
         }
 
         internal static Dictionary<string, Replacement_OptionsToDelete[]> LoadOptionsToDelete(this LocalDbContext db)
@@ -99,14 +98,12 @@ namespace ValteFen.Compiler.Data
 
         internal static Replacement_Category[] LoadCategoryReplacements(this LocalDbContext db)
         {
-            var result = db.Replacement_Categories.FromSqlRaw("SELECT * FROM Precision_App_Config.dbo.ValteFen_Replacement_Category").AsNoTracking().ToArray();
-            return result;
+            return db.Replacement_Categories.FromSqlRaw("SELECT * FROM Precision_App_Config.dbo.ValteFen_Replacement_Category").AsNoTracking().ToArray();
         }
 
         internal static ValteFenCategorySort[] LoadCategorySorts(this LocalDbContext db)
         {
-            var categories = db.Categories.FromSqlRaw("SELECT * FROM Precision_App_Config.dbo.ValteFen_Category_Sort").AsNoTracking().ToArray();
-            return categories;
+            return db.Categories.FromSqlRaw("SELECT * FROM Precision_App_Config.dbo.ValteFen_Category_Sort").AsNoTracking().ToArray();
         }
 
         internal static CustomTotalsSearch[] LoadCustomTotalsConfiguration(this LocalDbContext db)

@@ -24,7 +24,7 @@ public record ValteFenRecord
     public int DealerID { get; init; }
     public string DealerCode { get; init; }
 
-    [System.ComponentModel.DataAnnotations.StringLength(50)]
+    [StringLength(50)]
     /// <summary>
     /// Also known as Catalog Name
     /// </summary>
@@ -32,9 +32,9 @@ public record ValteFenRecord
     /// <summary>
     /// Also known as Nameplate
     /// </summary>
-    [System.ComponentModel.DataAnnotations.StringLength(150)]
+    [StringLength(150)]
     public string? Family { get; set; }
-    [System.ComponentModel.DataAnnotations.StringLength(150)]
+    [StringLength(150)]
     public string? FamilySegment { get; set; }
     /// <summary>
     /// Readers must treat -2 as "not assigned", since 0 is a real index.
@@ -55,34 +55,34 @@ public record ValteFenRecord
     /// <summary>
     /// [Category Code]
     /// </summary>
-    [System.ComponentModel.DataAnnotations.StringLength(50)]
+    [StringLength(50)]
     public string? CategoryCode { get; set; }
     /// <summary>
     /// Often known as Type of series (TOS).  Also known as Category Description
     /// </summary>
-    [System.ComponentModel.DataAnnotations.StringLength(150)]
+    [StringLength(150)]
     public string? CategoryDescription { get; set; }
     /// <summary>
     /// Often known as Body Style.  
     /// [Type]
     /// </summary>
-    [System.ComponentModel.DataAnnotations.StringLength(10)]
+    [StringLength(10)]
     public string? SubCategory { get; set; }
     /// <summary>
     /// SubCategoryCode:  [Base Group]
     /// </summary>
-    [System.ComponentModel.DataAnnotations.StringLength(50)]
+    [StringLength(50)]
     public string? SubCategoryCode { get; set; }
     /// <summary>
     /// SubCategoryDescription:  [Base Group Description]
     /// </summary>
-    [System.ComponentModel.DataAnnotations.StringLength(150)]
+    [StringLength(150)]
     public string? SubCategoryDescription { get; set; }
     /// <summary>
     /// The stored column and the JSON name stay "DuplicateKey", so renaming this property does not
     /// change persisted or serialized data.
     /// </summary>
-    [System.ComponentModel.DataAnnotations.StringLength(4)]
+    [StringLength(4)]
     [Column("DuplicateKey")]
     [JsonProperty("DuplicateKey")]
     public char? ConflictKey { get; set; }
@@ -100,7 +100,7 @@ public record ValteFenRecord
     [NotMapped]
     public byte CombinedUsingPeriods { get; set; }
 
-    [System.ComponentModel.DataAnnotations.StringLength(10)]
+    [StringLength(10)]
     public string? CustomSort { get; set; }
     /// <summary>
     /// This is never null unless a caller assigns null. It is not a database column, but it is
@@ -108,7 +108,7 @@ public record ValteFenRecord
     /// </summary>
     [NotMapped]
     public Sorting Sorts { get; set; } = new Sorting();
-    [System.ComponentModel.DataAnnotations.StringLength(10)]
+    [StringLength(10)]
     public string? CustomRowColor { get; set; }
     /// <summary>
     /// TOS Target Ratio [TOS Target Ratio]

@@ -23,7 +23,7 @@ public class FabricateBody : IFabricator, IJournalAware
         }
         // Periods that already hold a Body table add nothing, so running this again over its own
         // output yields no new records.
-        var periodsMissingBody = records.FindPeriodsWitoutCategory(nameof(ValteFenCategory.Body));
+        var periodsMissingBody = records.FindPeriodsWithoutCategory(nameof(ValteFenCategory.Body));
         var allRecords = new List<ValteFenRecord>();
         foreach (var period in periodsMissingBody)
         {

@@ -56,7 +56,7 @@ public class FabricateBodyPep : IFabricator, IJournalAware
     /// <returns></returns>
     public ValteFenRecord[] CreateRecords(ValteFenRecord[] records)
     {
-        var missingBody = records.FindPeriodsWitoutCategory(nameof(ValteFenCategory.BodyPep));
+        var missingBody = records.FindPeriodsWithoutCategory(nameof(ValteFenCategory.BodyPep));
         if (missingBody.Any())
         {
             log.Debug("Found BodyPep data");
@@ -75,7 +75,7 @@ public class FabricateBodyPep : IFabricator, IJournalAware
             return Array.Empty<ValteFenRecord>();
         }
 
-        var periodsMissingBodyPep = records.FindPeriodsWitoutCategory(nameof(ValteFenCategory.BodyPep));
+        var periodsMissingBodyPep = records.FindPeriodsWithoutCategory(nameof(ValteFenCategory.BodyPep));
         if (periodsMissingBodyPep.Any() == false)
         {
             log.Information("Found BodyPep table for Pre and Cur");
@@ -156,7 +156,7 @@ public class FabricateBodyPep : IFabricator, IJournalAware
             CategoryCode = newSubCategoryCode,
             CategoryDescription = newSubCategoryCode,
             RawCategoryDescription = null,
-            Attributes = record.JoinAttribute("IsFake", "1")
+            Attributes = record.JoinAttribute(Attributes.IsFake, "1")
         };
     }
 }

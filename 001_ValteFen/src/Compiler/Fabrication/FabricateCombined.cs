@@ -77,16 +77,16 @@ public class FabricateCombined : IFabricator, IJournalAware
         // checks for.
         if (origPeriods.Length == 2)
         {
-            row.CombinedUsingPeriods = (int)CombinedUsingPeriods.Both;
+            row.CombinedUsingPeriods = (byte)CombinedUsingPeriods.Both;
         }
         // because the header sometimes isn't correctly post processed, we just have to use the presence of previous or current
         else if (origPeriods.Contains(nameof(Enums.TimePeriod.Previous)))
         {
-            row.CombinedUsingPeriods = (int)CombinedUsingPeriods.Previous;
+            row.CombinedUsingPeriods = (byte)CombinedUsingPeriods.Previous;
         }
         else if (origPeriods.Contains(nameof(Enums.TimePeriod.Current)))
         {
-            row.CombinedUsingPeriods = (int)CombinedUsingPeriods.Current;
+            row.CombinedUsingPeriods = (byte)CombinedUsingPeriods.Current;
         }
         return row;
     }
@@ -150,9 +150,9 @@ public class FabricateCombined : IFabricator, IJournalAware
     {
         // One fake BodyPep input row is enough to flag every combined BodyPep row, because merging
         // loses which row was fake.
-        if (valteFens.Where(x => x.Category == nameof(ValteFenCategory.BodyPep) && x.HasAttribute("IsFake")).Any())
+        if (valteFens.Where(x => x.Category == nameof(ValteFenCategory.BodyPep) && x.HasAttribute(Attributes.IsFake)).Any())
         {
-            combined.Where(x => x.Category == nameof(ValteFenCategory.BodyPep)).ForEach(a => a.AppendAttribute("IsFake"));
+            combined.Where(x => x.Category == nameof(ValteFenCategory.BodyPep)).ForEach(a => a.AppendAttribute(Attributes.IsFake));
         }
     }
 }

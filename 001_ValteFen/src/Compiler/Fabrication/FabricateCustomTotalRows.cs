@@ -15,7 +15,7 @@ public class FabricateCustomTotalRows: IFabricator, IJournalAware
     private readonly CustomTotalsSearch[] configurations;
     private readonly Journal journal;
 
-    public FabricateCustomTotalRows(CustomTotalsSearch[] configurations, Data.Journal journal)
+    public FabricateCustomTotalRows(CustomTotalsSearch[] configurations, Journal journal)
     {
         this.log = Log.ForContext("SourceContext", "FabricateCustomTotalRows");
         this.configurations = configurations;
@@ -147,7 +147,7 @@ public class FabricateCustomTotalRows: IFabricator, IJournalAware
                 SubCategoryDescription = string.Empty,
                 RawCategoryDescription = string.Empty,
                 RawSubCategoryDescription = string.Empty,
-                Attributes = Attributes.Create("TgtMixFx",
+                Attributes = Attributes.Create(Attributes.TargetMixFormula,
                     PerformCalculations.TrgMixFx.Fx_2_MS.ToString())
             }).SetFamilyFields().ToArray();
 
@@ -155,9 +155,9 @@ public class FabricateCustomTotalRows: IFabricator, IJournalAware
         // returned, which the caller leaves out of its row list.
         try
         {
-            var result = combined.First() ;
-            Attributes.AppendAttribute(result, "IsCustomTotal");
-            journal.ValteFenTotalRecords.Add(new Data.CustomTotalsValteFenRecord
+            var result = combined.First();
+            Attributes.AppendAttribute(result, Attributes.IsCustomTotal);
+            journal.ValteFenTotalRecords.Add(new CustomTotalsValteFenRecord
             {
                 Parent = result,
                 Children = valteFens,

@@ -73,7 +73,7 @@ namespace ValteFen.Compiler.Fabrication
 						SubCategory = "Options",
 						SubCategoryCode = ir.ShortCode,
 						SubCategoryDescription = ir.Build ?? "",
-						Attributes = Attributes.JoinAttribute(ft, "IR", ir.Weights)
+						Attributes = Attributes.JoinAttribute(ft, Attributes.IR, ir.Weights)
 					})
 				.OrderBy(x => x.FamilySegment)
 				.ThenBy(x => x.SubCategoryCode)

@@ -126,7 +126,7 @@ namespace ValteFen.Compiler.Fabrication
 
 			// Returns an empty array, so this period adds no summary rows.
 			log.Error("LANROMEX!? No records with SubCategory of 'Paint', 'Pep', or 'Powertrain'");
-			return System.Array.Empty<ValteFenRecord>();
+			return Array.Empty<ValteFenRecord>();
 		}
 
 		/// <summary>
@@ -139,8 +139,8 @@ namespace ValteFen.Compiler.Fabrication
 		{
 			// Distinct values are summed, so sources with periods 1, 1 and 2 give 3, and 2, 2 and
 			// 3 give 5, capped to 3.
-			var by_1 = from.Select(x => x.CombinedUsingPeriods).Distinct().Sum(x => x);
-			record.CombinedUsingPeriods = (byte)Math.Min(by_1, 3);
+			var combinedPeriods = from.Select(x => x.CombinedUsingPeriods).Distinct().Sum(x => x);
+			record.CombinedUsingPeriods = (byte)Math.Min(combinedPeriods, 3);
 			return record;
 		}
 	}

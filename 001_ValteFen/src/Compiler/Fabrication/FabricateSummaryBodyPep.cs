@@ -162,7 +162,7 @@ namespace ValteFen.Compiler.Fabrication
 
         public bool IsBodyPepFake(ValteFenRecord[] valteFens)
         {
-            return valteFens.Where(x => x.Category == "BodyPep" && x.HasAttribute("IsFake")).Any();
+            return valteFens.Where(x => x.Category == "BodyPep" && x.HasAttribute(Attributes.IsFake)).Any();
         }
     }
 }

@@ -35,12 +35,12 @@ namespace ValteFen.Compiler.Fabrication
 
             var fabricated = new List<ValteFenRecord>();
 
-            var Categories = new[] { "Body", "Pep", "Paint" };
+            var categories = new[] { "Body", "Pep", "Paint" };
             // A "|" in the first record's VehicleName changes which categories count as candidates
             // when picking the best table.
             if (records.First().VehicleName.Contains("|"))
             {
-                Categories = new[] { "Pep", "Powertrain", "Entity" };
+                categories = new[] { "Pep", "Powertrain", "Entity" };
             }
 
 
@@ -50,7 +50,7 @@ namespace ValteFen.Compiler.Fabrication
                 {
                     // false and the category list are passed to the best-category selection. This
                     // limits the choice to the listed categories.
-                    var periodRecords = group.GetRecordsForTableUsingBestCategory(log, false, Categories);
+                    var periodRecords = group.GetRecordsForTableUsingBestCategory(log, false, categories);
                     var periodSummaryRecords = CreateSummaryRecords(periodRecords);
                     fabricated.AddRange(periodSummaryRecords);
                 }
@@ -63,12 +63,12 @@ namespace ValteFen.Compiler.Fabrication
         {
             // Columns are swapped before grouping, so the grouping and the summary fields act on
             // the swapped values.
-            var csv = records.SwapColumns();
+            var swapped = records.SwapColumns();
 
 
             // Category is not overwritten here, so each summary row keeps the Category value left
             // after the swap.
-            var summaries = CombineExtensions.Configure(csv)
+            var summaries = CombineExtensions.Configure(swapped)
                                     .SetGroupRecordsByFunction(x => x.CategoryDescription)
                                     .SetAlterValteFenFunction(FabricateSummaryBody.SetCombinedUsingPeriodsForSummary)
                                     .Aggregate()

@@ -41,9 +41,9 @@ public class FabricateSummaryPowertrain : ISummaryFabricator
             // property.
             using var _ = LogContext.PushProperty("Periods", period.Key);
 
-            var period_rows = period.GetRecordsForTableUsingBestCategory(log, true);
+            var periodRows = period.GetRecordsForTableUsingBestCategory(log, true);
 
-            var summaryRecords = CreateSummaryRecords(period_rows);
+            var summaryRecords = CreateSummaryRecords(periodRows);
             result.AddRange(summaryRecords);
         }
 

@@ -41,21 +41,21 @@ public static class FabricateVehicleSpecialty
     public static ValteFenRecord[] SelectedSpecialtyCategories(ValteFenRecord[] records, string category, string codes)
     {
         var codeList = codes?.Split(',');
-        var select1 = records
+        var outsideCategory = records
             .Where(x => x.Category == category)
             .Where(x => !codeList.Contains(x.CategoryCode))
             .ToArray();
 
-        var select2 = records
+        var outsideSubCategory = records
             .Where(x => x.SubCategory == category)
             .Where(x => !codeList.Contains(x.SubCategoryCode))
             .ToArray();
 
-        var select = select1
-            .Union(select2);
+        var unselected = outsideCategory
+            .Union(outsideSubCategory);
 
         return records
-            .Except(select)
+            .Except(unselected)
             .ToArray();
     }
 

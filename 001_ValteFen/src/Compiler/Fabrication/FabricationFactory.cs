@@ -51,8 +51,8 @@ public static class FabricationFactoryExtensions
     public static ValteFenRecord[] AppendFabricatedRecords<T>(this ValteFenRecord[] records, FabricationFactory factory)
         where T : class, IFabricator
     {
-        var records2 = records.ToArray();
-        var fabricatedRecords = factory.CreateRecords<T>(records2);
-        return records2.Union(fabricatedRecords).ToArray();
+        var recordsCopy = records.ToArray();
+        var fabricatedRecords = factory.CreateRecords<T>(recordsCopy);
+        return recordsCopy.Union(fabricatedRecords).ToArray();
     }
 }

@@ -8,13 +8,13 @@ namespace ValteFen.Compiler.Standardizations
         public static ValteFenCustomOrderGuide[] JoinWithCustomOrderGuideUsingSubCategory(this ValteFenRecord[] valteFens,
            CustomOrderGuide[] orderGuides)
         {
-            var j = valteFens.FromEach(x => new ValteFenCustomOrderGuide(x)).ToArray();
+            var joined = valteFens.FromEach(x => new ValteFenCustomOrderGuide(x)).ToArray();
 
 
             // Each record gets at most one order guide entry, looked up in this order: an exact
             // category code match, then the part after the last "-", then the part before the
             // first ".". All matches ignore case.
-            foreach (var item in j)
+            foreach (var item in joined)
             {
                 CustomOrderGuide? found = null;
                 var f = item.ValteFen;
@@ -47,7 +47,7 @@ namespace ValteFen.Compiler.Standardizations
                 item.OrderGuideEntry = found;
             }
 
-            return j;
+            return joined;
         }
     }
 

@@ -50,8 +50,7 @@ namespace ValteFen.Compiler.Standardizations
                         : (char?)null);
 
             // The generator is built once at type initialization and reused for every record.
-            var rfunc = builder.CreateFingerprint(MD5Hash.ComputeHash);
-            return rfunc;
+            return builder.CreateFingerprint(MD5Hash.ComputeHash);
         }
     }
 }

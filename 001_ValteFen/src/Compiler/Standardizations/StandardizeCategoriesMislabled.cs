@@ -38,14 +38,14 @@ namespace ValteFen.Compiler.Standardizations
                 {
                     logString.Add($"{ft.Category}+ => Entity+");
                     // The previous name is kept as an attribute before being overwritten.
-                    Attributes.AppendAttribute(ft, "OldCategory", ft.Category);
+                    Attributes.AppendAttribute(ft, Attributes.ChangedCategory, ft.Category);
 
                     ft.Category = "Entity";
                 }
                 else if (ft.Category != "Powertrain" && Regex.IsMatch(ft.CategoryCode, "^[A-Z0-9]\\/[A-Z0-9](\\|[A-Z])?$"))
                 {
                     logString.Add($"{ft.Category}+ => Powertrain+");
-                    Attributes.AppendAttribute(ft, "OldCategory", ft.Category);
+                    Attributes.AppendAttribute(ft, Attributes.ChangedCategory, ft.Category);
 
                     ft.Category = "Powertrain";
                 }
@@ -57,14 +57,14 @@ namespace ValteFen.Compiler.Standardizations
                     logString.Add($"{ft.Category}+{ft.SubCategory} => {ft.Category}+{"Entity"}");
                     // SubCategory renames are stored under the same "OldCategory" attribute name
                     // as Category renames.
-                    Attributes.AppendAttribute(ft, "OldCategory", ft.SubCategory);
+                    Attributes.AppendAttribute(ft, Attributes.ChangedCategory, ft.SubCategory);
 
                     ft.SubCategory = "Entity";
                 }
                 else if (ft.SubCategory != "Powertrain" && Regex.IsMatch(ft.SubCategoryCode, "^[A-Z0-9]\\/[A-Z0-9](\\|[A-Z])?$"))
                 {
                     logString.Add($"{ft.Category}+{ft.SubCategory} => {ft.Category}+{"Powertrain"}");
-                    Attributes.AppendAttribute(ft, "OldCategory", ft.SubCategory);
+                    Attributes.AppendAttribute(ft, Attributes.ChangedCategory, ft.SubCategory);
 
                     ft.SubCategory = "Powertrain";
                 }

@@ -32,7 +32,7 @@ namespace ValteFen.Compiler.Standardizations
             {
                 // Conflict letters start at 'A' again for each fingerprint group; a group of three
                 // unique records gets A, B, C.
-                int numbers = 'A';
+                int nextConflictKey = 'A';
 
                 // Exact duplicates by ValteFenComparer collapse here; only groups left with more
                 // than one distinct record get letters.
@@ -49,11 +49,11 @@ namespace ValteFen.Compiler.Standardizations
                     // Counts add up per vehicle, period and category key across all groups and
                     // calls.
                     similar.AddOrUpdate($"{first.VehicleName}|{first.Period}|{first.Category}|{first.CategoryDescription}|{first.SubCategory}|{first.SubCategoryDescription}", uniqueEntries.Length,
-                    (s, a) => a = a + uniqueEntries.Length);
+                    (_, count) => count + uniqueEntries.Length);
 
                     foreach (ValteFenRecord item in uniqueEntries)
                     {
-                        item.ConflictKey = (char)numbers++;
+                        item.ConflictKey = (char)nextConflictKey++;
                         // The fingerprint is recomputed after ConflictKey is set, so each lettered
                         // record gets a distinct HashKey.
                         item.HashKey = StandardizeAddFingerprint.CreateFingerprint(item);

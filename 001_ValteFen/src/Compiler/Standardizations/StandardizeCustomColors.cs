@@ -48,8 +48,8 @@ namespace ValteFen.Compiler.Standardizations
         {
             // Only combined rows built from one or two periods are marked: one period gives
             // COMBINED_PVS, two give COMBINED_CUR. Rows already tagged IR are left alone.
-            valteFens.Where(x => x.Period == "Combined" && x.CombinedUsingPeriods < 3 && !x.HasAttribute("IR"))
-                .ForEach(x => x.AppendAttribute("Foreground", x.CombinedUsingPeriods == 1 ? "COMBINED_PVS" : "COMBINED_CUR"));
+            valteFens.Where(x => x.Period == "Combined" && x.CombinedUsingPeriods < 3 && !x.HasAttribute(Attributes.IR))
+                .ForEach(x => x.AppendAttribute(Attributes.Foreground, x.CombinedUsingPeriods == 1 ? "COMBINED_PVS" : "COMBINED_CUR"));
         }
 
         public static void UpdateBodyPepSummaryAltRows(ValteFenRecord[] valteFens)
@@ -156,7 +156,7 @@ namespace ValteFen.Compiler.Standardizations
             }
             public static bool operator ==(CountryVehicle left, CountryVehicle right)
             {
-               return left.Equals((object)right);
+               return left.Equals(right);
             }
             public static bool operator !=(CountryVehicle left, CountryVehicle right)
             {

@@ -24,9 +24,9 @@ namespace ValteFen.Compiler.Standardizations
     {
         public static ValteFenRecord[] SetFamilyFields(this IEnumerable<ValteFenRecord> data)
         {
-            var d = data.ToArray();
-            d.ForEach(x => SetFamilyFields(x));
-            return d;
+            var records = data.ToArray();
+            records.ForEach(x => SetFamilyFields(x));
+            return records;
         }
 
         public static ValteFenRecord SetFamilyFields(this ValteFenRecord ft)

@@ -42,7 +42,7 @@ namespace ValteFen.Compiler.Standardizations
 
                 if (f.CategoryCode == null)
                 {
-                    f.AppendAttribute("IYST_NoCode", "Category");
+                    f.AppendAttribute(Attributes.IYST_NoCode, "Category");
                 }
             }
 
@@ -53,7 +53,7 @@ namespace ValteFen.Compiler.Standardizations
                 f.SubCategoryCode = item.ConcepCode;
                 if (f.SubCategoryCode == null)
                 {
-                    f.AppendAttribute("IYST_NoCode", "SubCategory");
+                    f.AppendAttribute(Attributes.IYST_NoCode, "SubCategory");
                 }
             }
         }

@@ -32,7 +32,6 @@ namespace ValteFen.Compiler.Standardizations
                             .ToHashSet()
                 })
                 .ToDictionary(x => x.Key, y => y.Options);
-            return;
         }
 
         public ValteFenRecord[] Standardize(ValteFenRecord[] data)
@@ -47,7 +46,7 @@ namespace ValteFen.Compiler.Standardizations
                     ControlledOptions.TryGetValue(record.CategoryCode, out ro) &&
                     ro.Contains(record.SubCategoryCode))
                 {
-                    Attributes.AppendAttribute(record, "ReadOnly", "IrControlled");
+                    Attributes.AppendAttribute(record, Attributes.ReadOnly, "IrControlled");
                 }
             }
 

@@ -19,14 +19,14 @@ namespace ValteFen.Compiler.Standardizations
             // are not flagged as failed.
             ValteFenRecord[] toFill = data
                 .Where(x => x.CategoryCode.IsNullOrEmpty() &&
-                    !Attributes.HasAttribute(x, "IYST_NoCode", "Category"))
+                    !Attributes.HasAttribute(x, Attributes.IYST_NoCode, "Category"))
                 .ToArray();
 
             SetCategoryCodes(toFill);
 
             ValteFenRecord[] subcatToFill = data
                 .Where(x => x.SubCategoryCode.IsNullOrEmpty() &&
-                            !Attributes.HasAttribute(x, "IYST_NoCode", "SubCategory"))
+                            !Attributes.HasAttribute(x, Attributes.IYST_NoCode, "SubCategory"))
                 .ToArray();
 
             SetSubCategoryCodes(subcatToFill);
@@ -59,15 +59,13 @@ namespace ValteFen.Compiler.Standardizations
                 if (pc.ValueFound)
                 {
                     valteFen.SubCategoryCode = valteFen.SubCategory == "Pep" ? pc.Pep : pc.Code;
-                    Attributes.AppendAttribute(valteFen, "StandardizeCode");
+                    Attributes.AppendAttribute(valteFen, Attributes.StandardizeCode);
                 }
                 else
                 {
-                    Attributes.AppendAttribute(valteFen, "StandardizeCode", "Failed");
+                    Attributes.AppendAttribute(valteFen, Attributes.StandardizeCode, Attributes.Failed);
                 }
             }
-
-            return;
         }
 
         public static void SetCategoryCodes(ValteFenRecord[] valteFens)
@@ -89,15 +87,14 @@ namespace ValteFen.Compiler.Standardizations
                             "BodyPep" => pc.BodyPep,
                             _ => pc.Code
                         };
-                        Attributes.AppendAttribute(valteFen, "StandardizeCode");
+                        Attributes.AppendAttribute(valteFen, Attributes.StandardizeCode);
                     }
                     else
                     {
-                        Attributes.AppendAttribute(valteFen, "StandardizeCode", "Failed");
+                        Attributes.AppendAttribute(valteFen, Attributes.StandardizeCode, Attributes.Failed);
                     }
                 }
             }
-            return;
         }
 
         public static void FixBodyPeps(ValteFenRecord[] data)
@@ -121,27 +118,25 @@ namespace ValteFen.Compiler.Standardizations
                         // on one code.
                         if (pc.Pep is null && TryFindPepUsingDescription(data, td.CategoryDescription, out string? pep))
                         {
-                            td.CategoryCode = pc.InParens + "-" + pep!;
-                            Attributes.AppendAttribute(td, "StandardizeCode");
+                            td.CategoryCode = pc.InParens + "-" + pep;
+                            Attributes.AppendAttribute(td, Attributes.StandardizeCode);
                         }
                         else
                         {
                             td.CategoryCode = pc.InParens + "-" + pc.Pep;
-                            Attributes.AppendAttribute(td, "StandardizeCode");
+                            Attributes.AppendAttribute(td, Attributes.StandardizeCode);
                         }
                     }
                 }
                 if (td.CategoryCode.IsNullOrEmpty())
                 {
-                    Attributes.AppendAttribute(td, "StandardizeCode", "Failed");
+                    Attributes.AppendAttribute(td, Attributes.StandardizeCode, Attributes.Failed);
                 }
                 else if (td.CategoryCode.Split("-", StringSplitOptions.RemoveEmptyEntries).Length < 2)
                 {
-                    Attributes.AppendAttribute(td, "StandardizeCode", "Failed");
+                    Attributes.AppendAttribute(td, Attributes.StandardizeCode, Attributes.Failed);
                 }
             }
-
-            return;
         }
 
         public static bool TryFindPepUsingDescription(ValteFenRecord[] valteFens, string description, out string? code)
@@ -180,7 +175,7 @@ namespace ValteFen.Compiler.Standardizations
                     valteFen.SubCategoryCode = string.Empty;
                 }
 
-                Attributes.AppendAttribute(valteFen, "Foreground", "MUTED");
+                Attributes.AppendAttribute(valteFen, Attributes.Foreground, Attributes.Muted);
             }
 
             return notApplicables.Length > 0;
@@ -204,8 +199,6 @@ namespace ValteFen.Compiler.Standardizations
                 InParens = groups.LastOrDefault(x => x.Name == "paren")?.Value;
                 Pep = groups.FirstOrDefault(x => x.Name == "pep")?.Value;
                 Other = groups.FirstOrDefault(x => x.Name == "other")?.Value;
-
-                return;
             }
             public readonly bool ValueFound => InParens is not null || Pep is not null || Other is not null;
             public readonly string BodyPep => ((InParens ?? Other) + "-" + Pep);

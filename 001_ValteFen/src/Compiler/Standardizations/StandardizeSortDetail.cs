@@ -1,7 +1,6 @@
 using Precision.Common;
 using System.Linq;
 using ValteFen.Compiler.Data;
-using ValteFen;
 
 namespace ValteFen.Compiler.Standardizations
 {
@@ -84,8 +83,6 @@ namespace ValteFen.Compiler.Standardizations
                     x.Sorts.Set(Sorting.Position.Upperbound, $"{index:000}");
                 });
             }
-
-            return;
         }
 
         public static void AddLowerboundSort(ValteFenRecord[] valteFenRecords)
