@@ -11,7 +11,7 @@ namespace ValteFens
         public OptionsCalculator(IValteFen[] valteFens, IValteFen ftSummaryEntry, ValteFenInputs optionInputs)
         {
             // Records must be set before the totals below read them.
-            Initalize(valteFens);
+            Initialize(valteFens);
 
             Inputs = optionInputs;
 
@@ -22,7 +22,7 @@ namespace ValteFens
         public override void UpdateTotalsAndCalculate()
         {
             // Option totals come from the parent summary row, not from the option rows themselves.
-            SumOfDealerInventorySock = ftParent.DealerInventoryVolume;
+            SumOfDealerInventoryStock = ftParent.DealerInventoryVolume;
             SumOfDealerInventoryTotal = ftParent.DealerInventoryTotal;
 
             SumOfDealerSalesTotal = ftParent.DealerSalesTotal;

@@ -9,7 +9,7 @@ namespace ValteFens
     {
         public StandardCalculator(IValteFen[] valteFens, ValteFenInputs inputs)
         {
-            Initalize(valteFens);
+            Initialize(valteFens);
 
             Inputs = inputs;
 
@@ -28,7 +28,7 @@ namespace ValteFens
 
         public override void UpdateTotalsAndCalculate()
         {
-            SumOfDealerInventorySock = ActiveValteFens.Sum(x => x.DealerInventoryVolume);
+            SumOfDealerInventoryStock = ActiveValteFens.Sum(x => x.DealerInventoryVolume);
             SumOfDealerInventoryTotal = ActiveValteFens.Sum(x => x.DealerInventoryTotal);
             SumOfMarketInventoryTotal = ActiveValteFens.Sum(x => x.MarketAreaInventoryTotal);
             SumOfRegionInventoryTotal = ActiveValteFens.Sum(x => x.RegionInventoryTotal);

@@ -8,10 +8,10 @@ public static class Formulas
     /// sums are int and decimal, so the "is { }" patterns always match.
     /// </summary>
     public static decimal? WeightedAverage<T>(this IEnumerable<T> records, Func<T, int?> fnDenominator, Func<T, int?> avg) =>
-        // numerator is a tuple of (denominator, avg)
-        records.Select(x => (denominator: fnDenominator(x) ?? 0, avg: (decimal)(avg(x) ?? 0))).ToArray() is { Length: > 0 } numerator && 
-        numerator.Sum(x => x.denominator) is { } denominatorSum && 
-        numerator.Sum(x => x.denominator * x.avg) is { } amount 
+        // pairs is an array of (denominator, avg) tuples
+        records.Select(x => (denominator: fnDenominator(x) ?? 0, avg: (decimal)(avg(x) ?? 0))).ToArray() is { Length: > 0 } pairs && 
+        pairs.Sum(x => x.denominator) is { } denominatorSum && 
+        pairs.Sum(x => x.denominator * x.avg) is { } amount 
             ? denominatorSum == 0 ? null : amount / denominatorSum
             : null;
 }

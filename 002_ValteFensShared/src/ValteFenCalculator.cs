@@ -27,7 +27,7 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
 
 
     public int SumOfDealerInventoryTotal { get; protected set; }
-    public int SumOfDealerInventorySock { get; protected set; }
+    public int SumOfDealerInventoryStock { get; protected set; }
     public virtual int SumOfProposed { get; protected set; }
 
     public decimal SumOfDealerSalesTotal { get; protected set; }
@@ -48,8 +48,7 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
     /// </summary>
     public virtual void PerformCalculations()
     {
-        var valteFens = ActiveValteFens;
-        WeightedAverages = new WeightedAverages(valteFens);                      // Total weighted averages for each lifeCycle calculation
+        WeightedAverages = new WeightedAverages(ActiveValteFens);                      // Total weighted averages for each lifeCycle calculation
         foreach (var ft in ActiveValteFens)
             Calculate(ft);      // each lifeCycle calculation regardless of data format level
         NormalizeTargetMixes();
@@ -86,7 +85,7 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
 
         // Items with the ExcSpecCalc attribute keep their mixes but get no turn, overstock, demand
         // or target values here, so their TargetMix stays as it was before.
-        if (!ft.HasAttribute("ExcSpecCalc"))
+        if (!ft.HasAttribute(ValteFenAttributeKeys.ExcludeFromSpecialCalculations))
         {
             ft.AverageTurnPercent = CalculatePercentAvgTurnRate(ft, WeightedAverages);
             ft.OverstockPercentage = OverstockPercentage(ft);
@@ -94,7 +93,7 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
 
             // COMBINED_CUR items take the demand score alone as target, with no supply or
             // turn-rate adjustment; both paths clamp negatives to 0.
-            if (ft.HasAttribute("Foreground", "COMBINED_CUR"))
+            if (ft.HasAttribute(ValteFenAttributeKeys.Foreground, ValteFenAttributeKeys.Combined_Cur))
             {
                 ft.TargetMix = Math.Max(0, ft.DemandScore);
             }
@@ -116,7 +115,7 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
     /// Throws on an empty array. The first item supplies the segment name, index and inputs, so the
     /// whole array is taken to share one segment.
     /// </summary>
-    public void Initalize(TValteFen[] valteFens)
+    public void Initialize(TValteFen[] valteFens)
     {
         if (!valteFens.Any())
             throw new ArgumentException("Must have at least one ValteFen", nameof(valteFens));
@@ -149,8 +148,8 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
         if (sumOfDealerInventoryTotal > 0) //Have to do this calculation based on earlier excel formulas, also eliminates the possibility of divide by zero errors happening. so it only works for calculator's current bucket of valtefens
         {
             var ignoreFactor = 1 - Inputs.DemandScore_StockUnitFactor;
-            var sumOfTotals = (decimal)sumOfDealerInventoryTotal! - SumOfDealerInventorySock * ignoreFactor;
-            var totals = (decimal)dealerInventoryTotal! - ft.DealerInventoryVolume * ignoreFactor;
+            var sumOfTotals = (decimal)sumOfDealerInventoryTotal - SumOfDealerInventoryStock * ignoreFactor;
+            var totals = (decimal)dealerInventoryTotal - ft.DealerInventoryVolume * ignoreFactor;
             dealerInventoryMix = totals / sumOfTotals;
         }
 
@@ -173,13 +172,12 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
         if (sumOfDealerInventoryTotal > 0) //Have to do this calculation based on earlier excel formulas, also eliminates the possibility of divide by zero errors happening. so it only works for calculator's current bucket of valtefens
         {
             var ignoreFactor = 1 - Inputs.DemandScore_StockUnitFactor;
-            var sumOfTotals = (decimal)sumOfDealerInventoryTotal - SumOfDealerInventorySock * ignoreFactor;
+            var sumOfTotals = (decimal)sumOfDealerInventoryTotal - SumOfDealerInventoryStock * ignoreFactor;
             var totals = (decimal)dealerInventoryTotal - ft.DealerInventoryVolume * ignoreFactor;
             inventoryMix = totals / sumOfTotals;
         }
 
-        var variance = inventoryMix - ft.TargetMix;
-        return variance;                          //This is the var-to-target shown on the results view.
+        return inventoryMix - ft.TargetMix;                          //This is the var-to-target shown on the results view.
     }
 
     /// <summary>
@@ -195,7 +193,7 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
         if (ft.SubCategory == ValteFenCategories.Options)  //bFolded
             totalCategories = 1;  //bFolded
 
-        decimal preferedMarketMix = totalCategories * Inputs.OverstockSupplyAdjustment_SupplyAdjustmentQuantityBasis;  //bFolded
+        decimal preferredMarketMix = totalCategories * Inputs.OverstockSupplyAdjustment_SupplyAdjustmentQuantityBasis;  //bFolded
 
         decimal marketFactor;
         decimal regionFactor;
@@ -210,7 +208,7 @@ public abstract class ValteFenCalculator<TValteFen> : IEqualityComparer<IValteFe
             // Market weight grows with market sales up to the configured cap, and region gets the
             // rest. Example: sales 30, basis 10 times 5 items = 50, cap 0.8, gives market 0.6 and
             // region 0.4.
-            marketFactor = Math.Min(marketSales / preferedMarketMix, Inputs.OverstockSupplyAdjustment_MaxMarketFactorForOverstockPercent);  //marketFactor = MIN($N$14,($O$5+$O$17+$O$11+$O$23)/$N$10)
+            marketFactor = Math.Min(marketSales / preferredMarketMix, Inputs.OverstockSupplyAdjustment_MaxMarketFactorForOverstockPercent);  //marketFactor = MIN($N$14,($O$5+$O$17+$O$11+$O$23)/$N$10)
             regionFactor = 1 - marketFactor;
         }
 

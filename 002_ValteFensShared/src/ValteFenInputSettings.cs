@@ -21,7 +21,7 @@ public class ValteFenInputSettings
     /// </summary>
     public static ValteFenInputs GetCalculatorInputs(IValteFenBase valteFen)
     {
-        if(valteFen.SubCategory == "Options")
+        if(valteFen.SubCategory == ValteFenCategories.Options)
         {
             // Medium is checked before high, so a code listed in both sets gets the medium
             // settings. A null code is looked up as an empty string and normally falls through to

@@ -57,34 +57,34 @@ public struct ValteFenInputs
     /// </summary>
     public ValteFenInputs(IValteFenBase valteFen)
     {
-        var sumOfInputs = ValteFenInputSettings.Values;
-        DemandScore_DealerSalesMaxContribution = sumOfInputs.DemandScore_DealerSalesMaxContribution;
-        DemandScore_MarketSalesMaxContributionToMSAlternative = sumOfInputs.DemandScore_MarketSalesMaxContributionToMSAlternative;
-        DemandScore_StockUnitFactor = sumOfInputs.DemandScore_StockUnitFactor;
+        var settings = ValteFenInputSettings.Values;
+        DemandScore_DealerSalesMaxContribution = settings.DemandScore_DealerSalesMaxContribution;
+        DemandScore_MarketSalesMaxContributionToMSAlternative = settings.DemandScore_MarketSalesMaxContributionToMSAlternative;
+        DemandScore_StockUnitFactor = settings.DemandScore_StockUnitFactor;
 
-        OverstockSupplyAdjustment_SupplyAdjustmentQuantityBasis = sumOfInputs.SupplyAdjustment_QuantityBasis;
-        OverstockSupplyAdjustment_MaxMarketFactorForOverstockPercent = sumOfInputs.SupplyAdjustment_MaxMarketFactorForOverstockPercent;
+        OverstockSupplyAdjustment_SupplyAdjustmentQuantityBasis = settings.SupplyAdjustment_QuantityBasis;
+        OverstockSupplyAdjustment_MaxMarketFactorForOverstockPercent = settings.SupplyAdjustment_MaxMarketFactorForOverstockPercent;
 
-        TurnRateAdjustment_QuantityBasisTurnRate = sumOfInputs.TurnRateAdjustment_QuantityBasisTurnRate;
-        TurnRateAdjustment_MaxDealerFactor = sumOfInputs.TurnRateAdjustment_MaxDealerFactor;
-        TurnRateAdjustment_MinRegionFactor = sumOfInputs.TurnRateAdjustment_MinRegionFactor;
+        TurnRateAdjustment_QuantityBasisTurnRate = settings.TurnRateAdjustment_QuantityBasisTurnRate;
+        TurnRateAdjustment_MaxDealerFactor = settings.TurnRateAdjustment_MaxDealerFactor;
+        TurnRateAdjustment_MinRegionFactor = settings.TurnRateAdjustment_MinRegionFactor;
 
-        if (valteFen.DataFormatLevel == "Summary")
+        if (valteFen.DataFormatLevel == ValteFenFormats.Summary)
         {
-            DemandScore_QuantityBasis = sumOfInputs.DemandScore_QuantityBasis_Summary;
-            OverstockSupplyAdjustment_RegionSalesQuantityBasis = sumOfInputs.SupplyAdjustment_RegionSalesQuantityBasis_Summary;
-            TurnRateAdjustment_RegionSalesQuantityBasis = sumOfInputs.TurnRateAdjustment_RegionSalesQuantityBasis_Summary;
+            DemandScore_QuantityBasis = settings.DemandScore_QuantityBasis_Summary;
+            OverstockSupplyAdjustment_RegionSalesQuantityBasis = settings.SupplyAdjustment_RegionSalesQuantityBasis_Summary;
+            TurnRateAdjustment_RegionSalesQuantityBasis = settings.TurnRateAdjustment_RegionSalesQuantityBasis_Summary;
         }
         else
         {
-            DemandScore_QuantityBasis = sumOfInputs.DemandScore_QuantityBasis_Detail;
-            OverstockSupplyAdjustment_RegionSalesQuantityBasis = sumOfInputs.SupplyAdjustment_RegionSalesQuantityBasis_Detail;
-            TurnRateAdjustment_RegionSalesQuantityBasis = sumOfInputs.TurnRateAdjustment_RegionSalesQuantityBasis_Detail;
+            DemandScore_QuantityBasis = settings.DemandScore_QuantityBasis_Detail;
+            OverstockSupplyAdjustment_RegionSalesQuantityBasis = settings.SupplyAdjustment_RegionSalesQuantityBasis_Detail;
+            TurnRateAdjustment_RegionSalesQuantityBasis = settings.TurnRateAdjustment_RegionSalesQuantityBasis_Detail;
 
             // At detail level, Paint replaces the demand quantity basis with its own value.
             if (valteFen.SubCategory == ValteFenCategories.Paint)  // The paint bucket doesn't have an increased quantity basis, but all others do
             {
-                DemandScore_QuantityBasis = sumOfInputs.DemandScore_QuantityBasis_Paint;
+                DemandScore_QuantityBasis = settings.DemandScore_QuantityBasis_Paint;
             }
         }
 
@@ -93,24 +93,24 @@ public struct ValteFenInputs
         switch (grouping)
         {
             case ValteFenCategories.Body:
-                OverstockSupplyAdjustment_ScalingFactor = sumOfInputs.SupplyAdjustment_ScalingFactor_Body;
-                TurnRateAdjustment_ScalingFactor = sumOfInputs.TurnRateAdjustment_ScalingFactor_Body;
+                OverstockSupplyAdjustment_ScalingFactor = settings.SupplyAdjustment_ScalingFactor_Body;
+                TurnRateAdjustment_ScalingFactor = settings.TurnRateAdjustment_ScalingFactor_Body;
                 break;
             case ValteFenCategories.Powertrain or ValteFenCategories.Entity:
-                OverstockSupplyAdjustment_ScalingFactor = sumOfInputs.SupplyAdjustment_ScalingFactor_Powertrain;
-                TurnRateAdjustment_ScalingFactor = sumOfInputs.TurnRateAdjustment_ScalingFactor_Powertrain;
+                OverstockSupplyAdjustment_ScalingFactor = settings.SupplyAdjustment_ScalingFactor_Powertrain;
+                TurnRateAdjustment_ScalingFactor = settings.TurnRateAdjustment_ScalingFactor_Powertrain;
                 break;
             case ValteFenCategories.Paint:
-                OverstockSupplyAdjustment_ScalingFactor = sumOfInputs.SupplyAdjustment_ScalingFactor_Paint;
-                TurnRateAdjustment_ScalingFactor = sumOfInputs.TurnRateAdjustment_ScalingFactor_Paint;
+                OverstockSupplyAdjustment_ScalingFactor = settings.SupplyAdjustment_ScalingFactor_Paint;
+                TurnRateAdjustment_ScalingFactor = settings.TurnRateAdjustment_ScalingFactor_Paint;
                 break;
             case ValteFenCategories.Pep or ValteFenCategories.BodyPep:
-                OverstockSupplyAdjustment_ScalingFactor = sumOfInputs.SupplyAdjustment_ScalingFactor_Pep;
-                TurnRateAdjustment_ScalingFactor = sumOfInputs.TurnRateAdjustment_ScalingFactor_Pep;
+                OverstockSupplyAdjustment_ScalingFactor = settings.SupplyAdjustment_ScalingFactor_Pep;
+                TurnRateAdjustment_ScalingFactor = settings.TurnRateAdjustment_ScalingFactor_Pep;
                 break;
             case ValteFenCategories.Trim:
-                OverstockSupplyAdjustment_ScalingFactor = sumOfInputs.SupplyAdjustment_ScalingFactor_Trim;
-                TurnRateAdjustment_ScalingFactor = sumOfInputs.TurnRateAdjustment_ScalingFactor_Trim;
+                OverstockSupplyAdjustment_ScalingFactor = settings.SupplyAdjustment_ScalingFactor_Trim;
+                TurnRateAdjustment_ScalingFactor = settings.TurnRateAdjustment_ScalingFactor_Trim;
                 break;
             // Categories without scaling factors, such as Options, throw here rather than being
             // left at 0.
@@ -150,11 +150,11 @@ public struct ValteFenInputs
     {
         // Summary rows use their own Category. Totals rows always use Body, and detail rows use
         // SubCategory, falling back to Body.
-        if (valteFen.DataFormatLevel == "Summary")
+        if (valteFen.DataFormatLevel == ValteFenFormats.Summary)
         {
             return valteFen.Category;
         }
-        else if (valteFen.DataFormatLevel == "Totals")
+        else if (valteFen.DataFormatLevel == ValteFenFormats.Totals)
         {
             return ValteFenCategories.Body;
         }
