@@ -1,4 +1,4 @@
-namespace FATr;
+namespace Fatr;
 
 
 

@@ -8,7 +8,7 @@ namespace Precision.ValteFen.Shared;
 /// </summary>
 public interface IVinDataStore
 {
-	Task<VinTemplate[]> LoadVinTemplatesAsyc();
+	Task<VinTemplate[]> LoadVinTemplatesAsync();
 	Task<VinTemplateCodeMapping[]> LoadVinTemplateCodeMappingsAsync();
 	Task<PowertrainGrouping[]> LoadPowertrainGroupingsAsync();
 	Task<VinTemplateIgnore[]> LoadVinTemplateIgnoreAsync();

@@ -167,7 +167,7 @@ SELECT
 		VehicleNameFormatter.SetStandardFormats(uniqueFormats);
 	}
 
-	public async Task<VinTemplate[]> LoadVinTemplatesAsyc()
+	public async Task<VinTemplate[]> LoadVinTemplatesAsync()
 	{
 		return await VinTemplates.AsNoTracking().ToArrayAsync();
 	}

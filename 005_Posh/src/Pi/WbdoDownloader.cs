@@ -75,7 +75,7 @@ namespace Posh.Pi
 
       var entries = valteFenEntryBuilder
       .ReadEntries()
-      .SetItterations(currentVehicles)
+      .SetIterations(currentVehicles)
       .SetDestinationDirectory(AppSettings.DealerFilesDirectory)
       .ExtractValidEntriesToTempDirectory().GetAllEntries().ToArray();
     }

@@ -2,7 +2,7 @@ using Precision.Common;
 using Precision.Common.Data;
 using Precision.ValteFen.Shared;
 
-namespace FATr.Jobs;
+namespace Fatr.Jobs;
 
 public class VinConfiguration
 {
@@ -17,28 +17,28 @@ public class VinConfiguration
 	/// </summary>
 	public static void SetVinPropertyIfNull(VinDetail vin, string propertyName, string value)
 	{
-		var vt = VinConfigurationCollection.Properties;
-		if(vt.TryGetValue(propertyName, out var pinfo))
+		var properties = VinConfigurationCollection.Properties;
+		if(properties.TryGetValue(propertyName, out var property))
 		{
 			if(value.IsNullOrEmpty()) { return; }
 
-			var curVal = pinfo.GetValue(vin);
-			if (curVal is null)
+			var currentValue = property.GetValue(vin);
+			if (currentValue is null)
 			{
-				pinfo.SetValue(vin, value);
+				property.SetValue(vin, value);
 				return;
 			}
 
 			// Non-null values that aren't strings are left as they are.
-			if(curVal is string strVal)
+			if(currentValue is string strVal)
 			{
 				if(strVal.IsNullOrEmpty())
 				{
-					pinfo.SetValue(vin, value);
+					property.SetValue(vin, value);
 					
 				} else if (!strVal.Contains(value, StringComparison.OrdinalIgnoreCase)) 
 				{
-					pinfo.SetValue(vin, strVal + ","+ value); // concat the value.
+					property.SetValue(vin, strVal + ","+ value); // concat the value.
 				}
 
 				return;
@@ -104,18 +104,18 @@ public class VinConfigurationCollection
 			{
 				// The adding indexer, so a vehicle not passed to the constructor gets its own
 				// configuration.
-				addTemplate(t, this[t.VehicleName]);
+				AddTemplate(t, this[t.VehicleName]);
 			}
 			else
 			{
 				Configurations.Values.ForEach(config =>
 				{
-					addTemplate(t, config);
+					AddTemplate(t, config);
 				});
 			}
 		}
 
-		static void addTemplate(VinTemplate t, VinConfiguration config)
+		static void AddTemplate(VinTemplate t, VinConfiguration config)
 		{
 			if (!Properties.ContainsKey(t.VinTableColumnName))
 			{
@@ -130,7 +130,7 @@ public class VinConfigurationCollection
 			if (!config.FeatureToPropertyMapping.ContainsKey(t.VinFileColumnName)) // if we don't already have this mapping, add it.
 			{
 				config.FeatureToPropertyMapping.Add(t.VinFileColumnName, t.VinTableColumnName);
-			};
+			}
 		}
 	}
 

@@ -1,4 +1,4 @@
-using FATr.Jobs;
+using Fatr.Jobs;
 using Precision.Common;
 using Precision.Common.Data;
 
@@ -11,10 +11,10 @@ namespace ValteFenShared.Vins
 		{
 			// Each mapping category becomes one category whose groups hold the concep codes listed
 			// for that group name.
-			VinLotCategory[] cat = VinLotCategory.Transform(mappings).ToArray();
+			VinLotCategory[] categories = VinLotCategory.Transform(mappings).ToArray();
 			// Fills the categories in place with lot entries; the populated categories are not
 			// turned into summaries, so the result is always empty.
-			cat.AddLotEntries(vinDetails);
+			categories.AddLotEntries(vinDetails);
 
 			return Array.Empty<VinLotSummary>();
 		}

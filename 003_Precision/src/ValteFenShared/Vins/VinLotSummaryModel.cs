@@ -1,4 +1,4 @@
-using FATr.Jobs;
+using Fatr.Jobs;
 using Precision.Common;
 using Precision.Common.Data;
 
@@ -39,9 +39,9 @@ namespace ValteFenShared.Vins
 		{
 			// Mappings are grouped by category and then by group name, so duplicate concep codes
 			// under one group name end up in the same group.
-			var g = mappings.GroupBy(x => x.Category);
+			var byCategory = mappings.GroupBy(x => x.Category);
 
-			foreach (var item in g)
+			foreach (var item in byCategory)
 			{
 				var category = new VinLotCategory()
 				{
@@ -67,7 +67,7 @@ namespace ValteFenShared.Vins
 
 			this.Count++;
 
-			Boolean added = false;
+			bool added = false;
 			foreach (var group in Groups)
 			{
 				if (group.ConcepCodes.Contains(concepCode))
@@ -133,8 +133,7 @@ namespace ValteFenShared.Vins
 		{
 			// Throws KeyNotFoundException when category is not a VinDetail property name; a null
 			// property value gives an empty string.
-			var code = VinConfigurationCollection.Properties[category].GetValue(this.vin)?.ToString() ?? string.Empty;
-			return code;
+			return VinConfigurationCollection.Properties[category].GetValue(this.vin)?.ToString() ?? string.Empty;
 		}
 
 		/// <summary>
@@ -157,12 +156,12 @@ namespace ValteFenShared.Vins
 		public static VinLotCategory[] AddLotEntries(this VinLotCategory[] categories, VinDetail[] vinDetails)
 		{
 			// Filtered and converted once, then reused for every category.
-			var vl = vinDetails.Where(VinLotEntry.UseVinForLotSummary).Select(x=> new VinLotEntry(x)).ToArray();
+			var entries = vinDetails.Where(VinLotEntry.UseVinForLotSummary).Select(x=> new VinLotEntry(x)).ToArray();
 
 			foreach (var item in categories)
 			{
 				// summarize into concepCodes.
-				vl.ForEach(x => item.AddToGroup(x));
+				entries.ForEach(x => item.AddToGroup(x));
 
 			}
 

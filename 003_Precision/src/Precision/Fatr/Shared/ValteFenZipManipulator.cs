@@ -28,10 +28,10 @@ public class ValteFenZipEntry
     /// <summary>
     /// Excluded entries report their archive name instead of a path.
     /// </summary>
-    public string DestinationFileName { get => ShouldBeExtracted ? Path.Combine(destinationDirectory, $"{DealerCode}.{VehicleName}.{Itteration}.html") : this.EntryFileName; }
+    public string DestinationFileName { get => ShouldBeExtracted ? Path.Combine(destinationDirectory, $"{DealerCode}.{VehicleName}.{Iteration}.html") : this.EntryFileName; }
 
     public string Message { get; set; }
-    public string? Itteration { get; set; }
+    public string? Iteration { get; set; }
     public DateTime ReportDate { get; internal set; }
     public DateTime FileModifiedDate { get; private set; }
     public uint FileHash { get; private set; }
@@ -109,25 +109,20 @@ public class ValteFenZipEntry_Builder : IDisposable
         return this;
     }
 
-    public ValteFenZipEntry_Builder SetItterations(Common.Data.IVehicle[] CurrentVehicles)
+    public ValteFenZipEntry_Builder SetIterations(Common.Data.IVehicle[] currentVehicles)
     {
-        // A vehicle missing from CurrentVehicles, or an empty list, throws
+        // A vehicle missing from currentVehicles, or an empty list, throws
         // InvalidOperationException and the entry is skipped; other errors propagate.
         foreach (var entry in Entries.Where(x => x.ShouldBeExtracted))
         {
             try
             {
-                int curVehicleYear = CurrentVehicles.GetCurrentModelYear(entry.VehicleName);
-                entry.SetVehicleItteration(curVehicleYear);
+                int curVehicleYear = currentVehicles.GetCurrentModelYear(entry.VehicleName);
+                entry.SetVehicleIteration(curVehicleYear);
             }
             catch (InvalidOperationException)
             {
                 entry.SetToExcluded(MISSING_VEHICLE_MESSAGE);
-                continue;
-            }
-            catch (Exception)
-            {
-                throw;
             }
         }
 
@@ -140,13 +135,13 @@ public class ValteFenZipEntry_Builder : IDisposable
 
         // Next-year reports are never extracted.
         entries
-            .Where(x => x.Itteration == VehicleItterations.Next)
+            .Where(x => x.Iteration == VehicleIterations.Next)
             .SetAsExcluded(reason: INVALID_YEAR_MESSAGE);
 
         // For Previous years only the newest per dealer and vehicle is kept. ModelYear is a
         // string, so ordering is textual, which works for four-digit years.
         entries
-            .Where(entry => entry.Itteration == VehicleItterations.Previous)
+            .Where(entry => entry.Iteration == VehicleIterations.Previous)
             .GroupBy(entry => new { entry.DealerCode, entry.VehicleName })
             .SelectMany(vehicles => vehicles.OrderByDescending(x => x.ModelYear).Skip(1), (vehicles, v) => v)
             .SetAsExcluded(reason: INVALID_YEAR_MESSAGE);
@@ -208,29 +203,29 @@ public static class ValteFenExtensions
     }
 }
 
-public static class VehicleItterations
+public static class VehicleIterations
 {
     public static string Previous = "Pre", Current = "Cur", Next = "Nxt";
 
-    public static int GetCurrentModelYear(this Common.Data.IVehicle[] CurrentVehicles, string vehicleName)
+    public static int GetCurrentModelYear(this Common.Data.IVehicle[] currentVehicles, string vehicleName)
     {
-        if (CurrentVehicles is null || CurrentVehicles.Length == 0) 
+        if (currentVehicles is null || currentVehicles.Length == 0) 
             throw new InvalidOperationException("CurrentVehicles is null or empty");
 
-        // First throws InvalidOperationException when no vehicle matches, which SetItterations
+        // First throws InvalidOperationException when no vehicle matches, which SetIterations
         // treats as a skip.
-        return CurrentVehicles.First(x => x.Name.Equals(vehicleName, StringComparison.OrdinalIgnoreCase)).Year;
+        return currentVehicles.First(x => x.Name.Equals(vehicleName, StringComparison.OrdinalIgnoreCase)).Year;
     }
-    public static void SetVehicleItteration(this ValteFenZipEntry entry, int curVehicleYear)
+    public static void SetVehicleIteration(this ValteFenZipEntry entry, int curVehicleYear)
     {
-        // A non-numeric year throws FormatException, which SetItterations rethrows.
+        // A non-numeric year throws FormatException, which SetIterations lets through.
         int entryYear = int.Parse(entry.ModelYear);
         if (curVehicleYear == entryYear)
-            entry.Itteration = Current;
+            entry.Iteration = Current;
         else if (entryYear > curVehicleYear)
-            entry.Itteration = Next;
+            entry.Iteration = Next;
         else
-            entry.Itteration = Previous;
+            entry.Iteration = Previous;
     }
 }
 

@@ -1,4 +1,4 @@
-using FATr.Jobs;
+using Fatr.Jobs;
 using Precision.Common;
 using Precision.Common.Data;
 using Precision.ValteFen.Shared;

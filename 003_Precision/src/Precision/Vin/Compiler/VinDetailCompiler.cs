@@ -1,4 +1,4 @@
-using FATr.Jobs;
+using Fatr.Jobs;
 using Fatr.Data;
 using Precision.Common;
 using Precision.Common.Data;
@@ -15,7 +15,7 @@ public class VinDetailCompiler
 		this.ConfigCollection = new VinConfigurationCollection(vehicleNames);
 
 		// add default mappings for custom items.
-		var templates = await db.LoadVinTemplatesAsyc();
+		var templates = await db.LoadVinTemplatesAsync();
 
 		// Every VinDetail property maps to itself, so feed columns named like properties need no
 		// template.
@@ -27,9 +27,9 @@ public class VinDetailCompiler
 
 		await db.LoadVinTemplateCodeMappingsAsync();
 
-		// load powertrain groupings into each configuration.s
-		var pg = await db.LoadPowertrainGroupingsAsync();
-		foreach (var item in pg.GroupBy(x => x.VehicleName))
+		// load powertrain groupings into each configuration.
+		var powertrainGroupings = await db.LoadPowertrainGroupingsAsync();
+		foreach (var item in powertrainGroupings.GroupBy(x => x.VehicleName))
 		{
 			ConfigCollection[item.Key].PowertrainGroupings = item.ToArray();
 		}
@@ -42,7 +42,7 @@ public class VinDetailCompiler
 
 	public virtual VinDetail[] CreateVinDetails(ExtractVin[] extractVins)
 	{
-		List<VinDetail> vdl = new List<VinDetail>();
+		List<VinDetail> details = new List<VinDetail>();
 
 		// Configurations must be loaded first; the fallback indexer would otherwise return empty
 		// configurations.
@@ -52,7 +52,7 @@ public class VinDetailCompiler
 		{
 			var config = ConfigCollection[vin.Vehicle];
 
-			var vd =
+			var detail =
 				vin
 				.IgnoreFeatures(config)
 				.UpdateFeatureNames(config)
@@ -63,16 +63,16 @@ public class VinDetailCompiler
 				.SetEntity(config)
 				.SetAvailable();
 
-			vdl.Add(vd);
+			details.Add(detail);
 		}
 
-		return vdl.ToArray();
+		return details.ToArray();
 	}
 
 	public VinDetailStatus[] CreateVinDetailStatus(VinDetail[] vinDetails)
 	{
 		// Only vehicles with CTP "No" or no CTP are used for the report date.
-		var qq = vinDetails
+		var statuses = vinDetails
 		.Where(vin => (vin.CTP ?? "No").Equals("No", StringComparison.OrdinalIgnoreCase))
 		.GroupBy(vin => new { vin.DealerID, vin.DealerCode, vin.Vehicle })
 		.Select(g => new VinDetailStatus
@@ -84,15 +84,15 @@ public class VinDetailCompiler
 			CompiledOn = DateTime.Now
 		}).ToArray();
 
-		if (qq.Length == 0) { return qq; }
+		if (statuses.Length == 0) { return statuses; }
 
-		var maxReportDate = qq.Max(x => x.ReportDate);
+		var maxReportDate = statuses.Max(x => x.ReportDate);
 
 		// Statuses without a report date get the latest report date.
-		qq.Where(x => x.ReportDate == DateTime.MinValue)
+		statuses.Where(x => x.ReportDate == DateTime.MinValue)
 			.ForEach(x => x.ReportDate = maxReportDate);
 
-		return qq;
+		return statuses;
 	}
 
 	/// <summary>
