@@ -1,6 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using Precision.Common.Data;
-using VehicleName = Precision.Common.Data.VehicleName;
 
 namespace Precision.Common.Data
 {
@@ -24,40 +22,40 @@ namespace Precision.Common.Data
         {
         }
 
-        public virtual DbSet<Precision.Common.Data.Dealer> Dealers { get; set; }
-        public virtual DbSet<Precision.Common.Data.DealerCode> DealerCodes { get; set; }
-        public virtual DbSet<Precision.Common.Data.Global_Password> GlobalPassword { get; set; }
-        public virtual DbSet<Precision.Common.Data.TableSync> TableSync { get; set; }
-        public virtual DbSet<Precision.Common.Data.WbdoTranslation> WbdoTranslation { get; set; }
+        public virtual DbSet<Dealer> Dealers { get; set; }
+        public virtual DbSet<DealerCode> DealerCodes { get; set; }
+        public virtual DbSet<Global_Password> GlobalPassword { get; set; }
+        public virtual DbSet<TableSync> TableSync { get; set; }
+        public virtual DbSet<WbdoTranslation> WbdoTranslation { get; set; }
         /// <summary>
         /// Private, so builds are reached through WbdoTranslation.Builds. OnModelCreating still
         /// maps the entity explicitly.
         /// </summary>
-        private DbSet<Precision.Common.Data.WbdoTranslationBuild> WbdoTranslationBuilds { get; set; }
-        public virtual DbSet<Precision.Common.Data.vwDealerVehicles> vwDealerVehicles { get; set; }
-        public virtual DbSet<Precision.Common.Data.AnalystOrder> AnalystOrders { get; set; }
-        public virtual DbSet<Precision.Common.Data.Setting> Settings { get; set; }
-        public virtual DbSet<Precision.Common.Data.EmailSetting> EmailSettings { get; set; }
-        public virtual DbSet<Precision.Common.Data.Vehicle> Vehicles { get; set; }
-        public virtual DbSet<Precision.Common.Data.VehicleEntity> VehicleEntities { get; set; }
-        public virtual DbSet<Precision.Common.Data.VehicleEntityRegion> VehicleEntityRegions { get; set; }
+        private DbSet<WbdoTranslationBuild> WbdoTranslationBuilds { get; set; }
+        public virtual DbSet<vwDealerVehicles> vwDealerVehicles { get; set; }
+        public virtual DbSet<AnalystOrder> AnalystOrders { get; set; }
+        public virtual DbSet<Setting> Settings { get; set; }
+        public virtual DbSet<EmailSetting> EmailSettings { get; set; }
+        public virtual DbSet<Vehicle> Vehicles { get; set; }
+        public virtual DbSet<VehicleEntity> VehicleEntities { get; set; }
+        public virtual DbSet<VehicleEntityRegion> VehicleEntityRegions { get; set; }
 
         /// <summary>
         /// Internal, so vehicle name rows are written only through DataExtensions.CreateVehicleName
         /// inside this assembly.
         /// </summary>
-        internal virtual DbSet<Precision.Common.Data.VehicleName> VehicleNames { get; set; }
+        internal virtual DbSet<VehicleName> VehicleNames { get; set; }
 
         [Obsolete("CP-50: Use vehicle instead")]
-        public virtual DbSet<Precision.Common.Data.VehicleOTD> OTDVehicles { get; set; }
+        public virtual DbSet<VehicleOTD> OTDVehicles { get; set; }
 
-        public virtual DbSet<Precision.Common.Data.RawVehicle> AllVehicles { get; set; }
-        public virtual DbSet<Precision.Common.Data.IDPSettings> IDP_Settings { get; set; }
-        public virtual DbSet<Precision.Common.Data.ValteFen_PowertrainLookup> ValteFen_PowertrainLookup { get; set; }
-        public virtual DbSet<Precision.Common.Data.WbdoReplacement> WbdoReplacements { get; set; }
-        public virtual DbSet<Precision.Common.Data.AnchorColumn> AnchorColumns { get; set; }
-        public virtual DbSet<Precision.Common.Data.ReframingCode> ReframingCodes { get; set; }
-        public virtual DbSet<Precision.Common.Data.IRControlledOption> IRControlledOptions { get; set; }
+        public virtual DbSet<RawVehicle> AllVehicles { get; set; }
+        public virtual DbSet<IDPSettings> IDP_Settings { get; set; }
+        public virtual DbSet<ValteFen_PowertrainLookup> ValteFen_PowertrainLookup { get; set; }
+        public virtual DbSet<WbdoReplacement> WbdoReplacements { get; set; }
+        public virtual DbSet<AnchorColumn> AnchorColumns { get; set; }
+        public virtual DbSet<ReframingCode> ReframingCodes { get; set; }
+        public virtual DbSet<IRControlledOption> IRControlledOptions { get; set; }
         
         /// <summary>
         /// Composite keys here must match the real table keys. EF uses them for change tracking, so
@@ -65,7 +63,7 @@ namespace Precision.Common.Data
         /// </summary>
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
-            modelBuilder.Entity<Precision.Common.Data.IRControlledOption>(entity =>
+            modelBuilder.Entity<IRControlledOption>(entity =>
             {
                 entity.ToTable("vwInventory_Reframing_Controlled_Option");
                 // Keyless entities are read-only to EF: rows can be queried but not tracked,
@@ -73,7 +71,7 @@ namespace Precision.Common.Data
                 entity.HasNoKey();
             });
 
-            modelBuilder.Entity<Precision.Common.Data.VehicleEntityRegion>(entity =>
+            modelBuilder.Entity<VehicleEntityRegion>(entity =>
             {
                 entity.HasKey(x => new
                 {
@@ -81,7 +79,7 @@ namespace Precision.Common.Data
                 });
             });
             
-            modelBuilder.Entity<Precision.Common.Data.Dealer>(entity =>
+            modelBuilder.Entity<Dealer>(entity =>
             {
                 entity.Property(e => e.DealerCodes).IsUnicode(false);
                 entity.Property(e => e.DealerName).IsUnicode(false);
@@ -93,7 +91,7 @@ namespace Precision.Common.Data
                 entity.ToTable("Dealer", t => t.HasTrigger("Dealer_Trigger"));
             });
 
-            modelBuilder.Entity<Precision.Common.Data.DealerCode>(entity =>
+            modelBuilder.Entity<DealerCode>(entity =>
             {
                 entity.HasKey(e => new { e.DealerId, e.Code });
                 entity.Property(e => e.Code).IsUnicode(false);
@@ -107,28 +105,28 @@ namespace Precision.Common.Data
                 entity.ToTable("Dealer_Code", t => t.HasTrigger("Dealer_Code_Trigger"));
             });
 
-            modelBuilder.Entity<Precision.Common.Data.Global_Password>(entity =>
+            modelBuilder.Entity<Global_Password>(entity =>
             {
                 // Ids are supplied by the caller, never generated by the database.
                 entity.Property(e => e.Id).ValueGeneratedNever();
                 entity.Property(e => e.GlobalPassword).IsUnicode(false);
             });
 
-            modelBuilder.Entity<Precision.Common.Data.TableSync>(entity =>
+            modelBuilder.Entity<TableSync>(entity =>
             {
                 entity.Property(e => e.TableName).IsUnicode(false);
                 entity.Property(e => e.VehicleName).IsUnicode(false);
                 entity.ToTable("Table_Sync", t => t.HasTrigger("Table_Sync_Trigger"));
             });
 
-            modelBuilder.Entity<Precision.Common.Data.vwDealerVehicles>().HasKey(x => new
+            modelBuilder.Entity<vwDealerVehicles>().HasKey(x => new
             {
                 x.DealerID, x.CatalogId
             });
             // Reads from the view vwCurrentVehicles and has no key, so Vehicles is query-only.
-            modelBuilder.Entity<Precision.Common.Data.Vehicle>().HasNoKey().ToView("vwCurrentVehicles");
+            modelBuilder.Entity<Vehicle>().HasNoKey().ToView("vwCurrentVehicles");
 
-            modelBuilder.Entity<Precision.Common.Data.VehicleEntity>(entity =>
+            modelBuilder.Entity<VehicleEntity>(entity =>
             {
                 entity.HasKey(x => new
                 {
@@ -137,7 +135,7 @@ namespace Precision.Common.Data
                 entity.ToTable("Vehicle_Entity", tb => tb.HasTrigger("Vehicle_Entity_Trigger"));
             });
 
-            modelBuilder.Entity<Precision.Common.Data.Setting>().HasKey(x => new
+            modelBuilder.Entity<Setting>().HasKey(x => new
             {
                 x.AppName, x.Property
             });
@@ -146,7 +144,7 @@ namespace Precision.Common.Data
                 x.AppName, x.Property
             });
 
-            modelBuilder.Entity<Precision.Common.Data.ReframingCode>(entity =>
+            modelBuilder.Entity<ReframingCode>(entity =>
             {
                 entity.HasNoKey();
                 // Raw SQL that names another database, so the login needs read access to it. The
@@ -154,7 +152,7 @@ namespace Precision.Common.Data
                 entity.ToSqlQuery(@"SELECT ReframingKey, ShortCode, VehicleName, RegionCode, Body, Pep, Build FROM Lanromex_Inventory_Reframing.dbo.vwInventory_Reframing_Entry");
             });
 
-            modelBuilder.Entity<Precision.Common.Data.WbdoTranslation>(entity =>
+            modelBuilder.Entity<WbdoTranslation>(entity =>
             {
                 entity.HasKey(e => new { e.WersCode, e.VehicleKey });
                 // Builds link back through the same composite WersCode and VehicleKey. The build
@@ -164,32 +162,32 @@ namespace Precision.Common.Data
                     .HasForeignKey(e => new { e.WersCode, e.VehicleKey });
             });
 
-            modelBuilder.Entity<Precision.Common.Data.WbdoTranslationBuild>()
+            modelBuilder.Entity<WbdoTranslationBuild>()
                 .HasKey(e => new { e.WersCode, e.VehicleKey, e.Build });
 
-            modelBuilder.Entity<Precision.Common.Data.ValteFen_PowertrainLookup>(entity =>
+            modelBuilder.Entity<ValteFen_PowertrainLookup>(entity =>
             {
                 entity.HasKey(e => new { e.Vehicle, e.BodyCode, e.PepCode });
             });
 
-            modelBuilder.Entity<Precision.Common.Data.WbdoReplacement>(entity =>
+            modelBuilder.Entity<WbdoReplacement>(entity =>
             {
                 entity.HasKey(e => new
                     { e.VehicleCatalogId, e.PropertyName, e.OriginalCode, e.OptionID });
             });
 
             // A keyless result shape with no DbSet, used only for the stored-procedure call below.
-            modelBuilder.Entity<Precision.Common.Data.PendingDealer_Result>(entity =>
+            modelBuilder.Entity<PendingDealer_Result>(entity =>
             {
                 entity.HasNoKey();
             });
 
-            modelBuilder.Entity<Precision.Common.Data.AnchorColumn>(entity =>
+            modelBuilder.Entity<AnchorColumn>(entity =>
             {
                 entity.HasNoKey();
             });
 
-            modelBuilder.Entity<Precision.Common.Data.VehicleOTD>(entity =>
+            modelBuilder.Entity<VehicleOTD>(entity =>
             {
                 entity.HasKey(e => new { e.VehicleKey, e.RegAllocVlCode });
             });

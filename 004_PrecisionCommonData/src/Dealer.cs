@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Precision;
 using Precision.Common;
-using Precision.Common.Data;
 
 namespace Precision.Common.Data
 {

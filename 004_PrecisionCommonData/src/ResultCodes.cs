@@ -1,8 +1,3 @@
-#region using
-
-
-#endregion
-
 namespace Precision.Common.Data
 {
     /// <summary>

@@ -61,14 +61,14 @@ namespace Precision.Common.Data
 
         private int CalculateSQLCheckSum()
         {
-            string str = $"{TableName}{DealerId}{this.VehicleName}";
+            string key = $"{TableName}{DealerId}{this.VehicleName}";
 
             uint sum = 0;
-            for (int i = 0; i < str.Length; i++)
+            for (int i = 0; i < key.Length; i++)
             {
                 // Rotates the sum left 4 bits, then XORs in the character; "AB" gives (0x41 << 4)
                 // ^ 0x42 = 0x452.
-                sum = (sum << 4 | sum >> 28) ^ str[i];
+                sum = (sum << 4 | sum >> 28) ^ key[i];
             }
             return (int)sum;
         }

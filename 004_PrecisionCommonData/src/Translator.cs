@@ -129,26 +129,26 @@ namespace Precision.Common.Data
 		/// Takes the first two-character option as the short code; ReframingKey stays null when no
 		/// region match exists, but the short code is removed regardless.
 		/// </summary>
-		public string[] ExtractReframingKey(string regionCode, string[] options, out int? ReframingKey)
+		public string[] ExtractReframingKey(string regionCode, string[] options, out int? reframingKey)
 		{
 			// Find the code
-			var options_list = options.ToList();
-			var shortCode = options_list.FirstOrDefault(x => x.Length == 2);
+			var optionList = options.ToList();
+			var shortCode = optionList.FirstOrDefault(x => x.Length == 2);
 
-			ReframingKey = null;
+			reframingKey = null;
 			if (shortCode != null)
 			{
 				// Find Reframing Key if possible
 				var keys = Reframings.Where(x => x.RegionCode == regionCode && x.ShortCode == shortCode);
 				var key = keys.FirstOrDefault();
 				if (key != null)
-					ReframingKey = key.ReframingKey;
+					reframingKey = key.ReframingKey;
 
 				// Remove the short code from Options
-				options_list.Remove(shortCode);
+				optionList.Remove(shortCode);
 			}
 
-			return options_list.ToArray();
+			return optionList.ToArray();
 		}
 
 		public void AddReframingCodeToOptions(AnalystOrder order)

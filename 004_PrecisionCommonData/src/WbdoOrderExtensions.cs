@@ -24,8 +24,8 @@ namespace Precision.Common.Data
                 // Drops the first three dash-separated parts of the catalog id; for example
                 // "A-B-C-D-E" leaves "D-E", giving "WANAB-{line}-{year}-D-E".
                 string[] catalogTokens = vehicle.CatalogId.Split('-').Skip(3).ToArray();
-                string str = string.Join("-", catalogTokens);
-                order.VehicleCatalogId = $"WANAB-{vehicle.ModelLineId}-{order.ModelYear}-{str}";
+                string catalogSuffix = string.Join("-", catalogTokens);
+                order.VehicleCatalogId = $"WANAB-{vehicle.ModelLineId}-{order.ModelYear}-{catalogSuffix}";
             }
             else
             {

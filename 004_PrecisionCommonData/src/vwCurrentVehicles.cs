@@ -1,4 +1,3 @@
-using Precision.Common.Data;
 using System.ComponentModel.DataAnnotations;
 
 namespace Precision.Common.Data;

@@ -28,10 +28,10 @@ namespace Precision.Common.Data
         /// </summary>
         [StringLength(8000)]
         public string Criteria { get; set; }
-        public Boolean? IsNegativeRule { get; set; }
+        public bool? IsNegativeRule { get; set; }
         [StringLength(50)]
         public string ApplyCriteriaTo { get; set; }
-        public Boolean? AutoAddCriteria { get; set; }
+        public bool? AutoAddCriteria { get; set; }
         [StringLength(8000)]
         public string AssignedGroups { get; set; }
         [StringLength(8000)]
@@ -43,7 +43,7 @@ namespace Precision.Common.Data
         public DateTime? EffectDate { get; set; }
         [Column(TypeName = "smalldatetime")]
         public DateTime? ExpDate { get; set; }
-        public Boolean? IsWarning { get; set; }
+        public bool? IsWarning { get; set; }
         [StringLength(50)]
         public string ApplyRunConditionTo { get; set; }
     }

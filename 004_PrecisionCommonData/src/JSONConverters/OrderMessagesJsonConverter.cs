@@ -41,8 +41,8 @@ namespace Precision.Common.Data.JSONConverters
 				var token = jObject["message"];
 				if (token == null) return null;
 
-				var arr = token.ToObject<WbdoOrderMessage[]>();
-				var messages = arr.Select(x => x.ToString()).ToArray();
+				var orderMessages = token.ToObject<WbdoOrderMessage[]>();
+				var messages = orderMessages.Select(x => x.ToString()).ToArray();
 				if (messages.Length == 0) return null;
 
 				return string.Join(Environment.NewLine, messages);

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Precision.Common.Data
 {
-    public static class BulKSavePropertiesToExclude
+    public static class BulkSavePropertiesToExclude
     {
 
         /// <summary>

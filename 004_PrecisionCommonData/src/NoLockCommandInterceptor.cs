@@ -12,9 +12,9 @@ namespace Precision.Common.Data
 	/// Add to context.OnConfiguring(DbContextOptionsBuilder options)
 	///
 	/// if(context is EntryDataContext)
-	///		options.AddInterceptors(new NoLockCommandIntercepter());
+	///		options.AddInterceptors(new NoLockCommandInterceptor());
 	/// </summary>
-	public class NoLockCommandIntercepter : DbCommandInterceptor
+	public class NoLockCommandInterceptor : DbCommandInterceptor
 	{
 		public const string NO_LOCK_TAG = "--NO_LOCK--";
 		public override InterceptionResult<DbDataReader> ReaderExecuting(
@@ -42,9 +42,7 @@ namespace Precision.Common.Data
 				// "[dbo].[Orders]".
 				Regex rg = new Regex("(FROM|JOIN)\\s+(\\[?\\w+\\]?\\.)*\\[?\\w+\\]?", RegexOptions.IgnoreCase);
 
-				string result = rg.Replace(command.CommandText, "$& WITH (NOLOCK)");
-
-				command.CommandText = result;
+				command.CommandText = rg.Replace(command.CommandText, "$& WITH (NOLOCK)");
 			}
 		}
 	}
@@ -52,7 +50,7 @@ namespace Precision.Common.Data
 	public static class NoLockExtension
 	{
 		/// <summary>
-		/// See NoLockCommandIntercepter
+		/// See NoLockCommandInterceptor
 		/// https://docs.microsoft.com/en-us/ef/core/logging-events-diagnostics/interceptors#example-command-interceptor-to-add-a-query-hint
 		/// </summary>
 		/// <typeparam name="T"></typeparam>
@@ -60,7 +58,7 @@ namespace Precision.Common.Data
 		/// <returns></returns>
 		public static IQueryable<T> WithNoLock<T>(this IQueryable<T> query)
 		{
-			return query.TagWith(NoLockCommandIntercepter.NO_LOCK_TAG);
+			return query.TagWith(NoLockCommandInterceptor.NO_LOCK_TAG);
 		}
 	}
 }
