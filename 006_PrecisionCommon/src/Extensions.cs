@@ -1,9 +1,4 @@
-using System.Net.Http.Json;
 using System.Text;
-using System.Text.Json;
-using System.Text.Json.Nodes;
-
-using Serilog;
 
 namespace Precision.Common;
 
@@ -27,7 +22,7 @@ public static class Extensions
         Action<T> action)
     {
         var items = await itemsTask;
-        return items.ForEach(x => action(x)).ToArray();
+        return items.ForEach(action).ToArray();
     }
 
     public static DateTime? Truncate(
