@@ -1,5 +1,4 @@
 using System.Threading;
-using Microsoft.Extensions.Options;
 
 namespace Precision.Common.HttpClients
 {

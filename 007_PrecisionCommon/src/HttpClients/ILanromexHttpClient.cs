@@ -8,6 +8,6 @@ namespace Precision.Common.HttpClients
         /// <summary>
         /// Returns the CSRF token for the dealer's session.
         /// </summary>
-        Task<string> GetCsfrToken(int dealerID, string dealerCode = null, CancellationToken cancellationToken = default(CancellationToken));
+        Task<string> GetCsrfToken(int dealerID, string dealerCode = null, CancellationToken cancellationToken = default(CancellationToken));
     }
 }

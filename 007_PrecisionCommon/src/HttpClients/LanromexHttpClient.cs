@@ -27,15 +27,15 @@ namespace Precision.Common.HttpClients
         /// The token path is relative, so it is appended to BaseUrl with the dealer's auth applied.
         /// A non-success reply throws LanromexAPIException inside GetAsync before any parsing.
         /// </summary>
-        public async Task<string> GetCsfrToken(int dealerID, string dealerCode = null, CancellationToken cancellationToken = default)
+        public async Task<string> GetCsrfToken(int dealerID, string dealerCode = null, CancellationToken cancellationToken = default)
         {
             const string CsrftokenTemplate = "libs/granite/csrf/token.json";
 
-            var resposne = await GetAsync(CsrftokenTemplate, dealerID, dealerCode, cancellationToken);
+            var response = await GetAsync(CsrftokenTemplate, dealerID, dealerCode, cancellationToken);
 
             // Expects a body like {"token": "..."}. Newtonsoft matches the property name
             // case-insensitively.
-            var data = JsonConvert.DeserializeObject<CsrftokenResponse>(resposne);
+            var data = JsonConvert.DeserializeObject<CsrftokenResponse>(response);
             return data.token;
         }
     }

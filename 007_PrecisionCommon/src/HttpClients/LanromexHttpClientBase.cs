@@ -41,7 +41,7 @@ namespace Precision.Common.HttpClients
         {
             // Absolute URLs are used unchanged. Anything else is appended to BaseUrl with no
             // separator added, e.g. "base/" + "libs/x" gives "base/libs/x".
-            if (Uri.TryCreate(path, UriKind.Absolute, out var url))
+            if (Uri.TryCreate(path, UriKind.Absolute, out _))
                 return path;
             else
             {
@@ -135,7 +135,7 @@ namespace Precision.Common.HttpClients
             // Runs after SetDefaultRequestOptions, which adds the auth header key read here.
             // Cookies go into the container the provider returns for that key, not onto this
             // request.
-            AddCookeis(cookies, request.GetAuthHeaderKey());
+            AddCookies(cookies, request.GetAuthHeaderKey());
 
             // add additional attributes
             if (headers != null)
@@ -152,8 +152,7 @@ namespace Precision.Common.HttpClients
             // of creating an empty one.
             request.SetPolicyExecutionContext(policyExecutionContext);
 
-            var response = await client.SendAsync(request, cancellationToken);
-            return response;
+            return await client.SendAsync(request, cancellationToken);
         }
 
         /// <summary>
@@ -209,7 +208,7 @@ namespace Precision.Common.HttpClients
 
             // Must come after SetDefaultRequestOptions, which stores the auth header key this
             // reads.
-            AddCookeis(cookies, request.GetAuthHeaderKey());
+            AddCookies(cookies, request.GetAuthHeaderKey());
 
             // add additional attributes
             if (headers != null)
@@ -218,9 +217,9 @@ namespace Precision.Common.HttpClients
 
             // If the input data is contet already do nothing
             if (data is HttpContent dataContent)
-                request.Content = data as HttpContent;
+                request.Content = dataContent;
             else if (data is string dataString)
-                request.Content = new StringContent(data.ToString(), Encoding.UTF8, "application/json");
+                request.Content = new StringContent(dataString, Encoding.UTF8, "application/json");
             else
             {
                 // Other objects get camelCase property names. Strings were already sent unchanged
@@ -254,10 +253,6 @@ namespace Precision.Common.HttpClients
             catch (HttpRequestException ex)
             {
                 throw new LanromexAPIException(message: ex.GetErrorMessages(), ex);
-            }
-            catch (Exception)
-            {
-                throw;
             }
         }
 
@@ -312,7 +307,7 @@ namespace Precision.Common.HttpClients
         /// <summary>
         /// Adds additional parameters to the Request via the Cookie Container object.
         /// </summary>
-        private void AddCookeis(IEnumerable<Cookie> cookies, string authKey)
+        private void AddCookies(IEnumerable<Cookie> cookies, string authKey)
         {
             // Null cookies do nothing, and no container is fetched or created.
             if (cookies != null)

@@ -26,8 +26,8 @@ namespace Precision.Common.HttpClients
             // Each call sets a brand-new TAuthStrategy instance on the resolved client.
             var httpClient = _serviceProvider.GetRequiredService<THttpClient>();
 
-            var argument = new TAuthStrategy();
-            httpClient.AuthenticationStrategy = argument;
+            var strategy = new TAuthStrategy();
+            httpClient.AuthenticationStrategy = strategy;
 
             // A null or empty baseAddress leaves the client's existing BaseUrl in place.
             if (baseAddress.IsNotNullOrEmpty())
@@ -35,13 +35,13 @@ namespace Precision.Common.HttpClients
 
             // Runs after BaseUrl is assigned so that, without authUrl, the new base address
             // becomes the authentication URL.
-            argument.SetAuthenticationUrl(authUrl ?? httpClient.BaseUrl);
+            strategy.SetAuthenticationUrl(authUrl ?? httpClient.BaseUrl);
 
             // Fails when the client is created rather than on its first request if the strategy
             // yields no authentication URI.
-            if (argument.GetAuthenticationUri() == null)
+            if (strategy.GetAuthenticationUri() == null)
                 throw new AuthenticationCriticalFailureException(
-                    $"{argument.GetType().Name}.{nameof(argument.GetAuthenticationUri)}() must return a value.");
+                    $"{strategy.GetType().Name}.{nameof(strategy.GetAuthenticationUri)}() must return a value.");
 
             return httpClient;
         }

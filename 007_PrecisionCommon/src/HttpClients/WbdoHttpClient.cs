@@ -148,14 +148,14 @@ namespace Microsoft.Extensions.DependencyInjection
         public static IHttpClientBuilder AddWbdoHttpClient(this IHttpClientBuilder builder)
         {
             var services = builder.Services;
-            services.AddSingleton<LazyCache.IAppCache>(_ => new LazyCache.CachingService());
+            services.AddSingleton<IAppCache>(_ => new CachingService());
             services.AddSingleton<LifetimeProvider>();
             services.AddSingleton<DealerCookieProvider>();
             services.AddSingleton<WbdoAuthorizedLockProvider>();
 
             return services.AddHttpClient<IWbdoHttpClient, WbdoHttpClient>((svcs, http) =>
             {
-                var config = svcs.GetService<Microsoft.Extensions.Configuration.IConfiguration>();
+                var config = svcs.GetService<IConfiguration>();
                 http.BaseAddress = new Uri(config?["Wbdo:Url"] ?? WbdoHttpClient.DefaultUrl);
             });
         }

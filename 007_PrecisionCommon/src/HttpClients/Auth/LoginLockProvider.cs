@@ -46,11 +46,11 @@ namespace Precision.Common.HttpClients.Auth
             var data = new FlowLock();
             // Uses Get here, unlike the wholesale provider's GetOrCreate, so how a missing
             // lifetime is handled depends on LifetimeProvider.
-            var authTokenLOT = new CancellationChangeToken(this.lifetimeProvider.Get(LifetimeName.Auth, authKey));                 
+            var authLifetimeToken = new CancellationChangeToken(this.lifetimeProvider.Get(LifetimeName.Auth, authKey));                 
             // Ending the auth lifetime evicts the lock, so the next login after re-authentication
             // starts with a fresh lock.
             entry.SetOptions(new MemoryCacheEntryOptions()
-                            .AddExpirationToken(authTokenLOT)
+                            .AddExpirationToken(authLifetimeToken)
                             .RegisterPostEvictionCallback((key, value, reason, state) => log.Debug("{key} removed from cache", entry.Key)));
             entry.SetValue(data);
             log.Debug("{key} added to cache", entry.Key);

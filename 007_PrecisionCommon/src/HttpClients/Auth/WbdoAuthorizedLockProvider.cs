@@ -46,21 +46,20 @@ namespace Precision.Common.HttpClients.Auth
             // lock.
             if (data.AuthData == null)
             {
-                using (var l = await data.RunOrWait(cancellationToken))
+                using (var runLock = await data.RunOrWait(cancellationToken))
                 {
                     // A waiter that is not allowed to run returns whatever the runner stored,
                     // which is null if the runner's POST threw.
-                    if (l.CanRun)
+                    if (runLock.CanRun)
                     {
                         // The «DealerSalesCode» and «UserName» tokens are left in the URL and body
                         // for the client to replace with the dealer's values.
                         const string Url = "api/security/v1/sales-code/«DealerSalesCode»/authorization.do?locale=en_US&userLocale=en_US";
                         const string POST_DATA = @"{""cdsId"":""«UserName»"", ""salesCode"":""«DealerSalesCode»""}";
 
-                        var response = await client.PostAsync<string, AuthorizationResponse>(Url, POST_DATA, dealer, cancellationToken);
                         // The response is stored only after the POST completes, so a failure
                         // leaves AuthData null and a later call tries again.
-                        data.AuthData = response;
+                        data.AuthData = await client.PostAsync<string, AuthorizationResponse>(Url, POST_DATA, dealer, cancellationToken);
                     }
                 }
             }
@@ -85,9 +84,9 @@ namespace Precision.Common.HttpClients.Auth
             var data = new AuthLockData();
             // GetOrCreate makes sure a lifetime token exists, so this entry is evicted when that
             // dealer's auth lifetime ends.
-            var authTokenLOT = new CancellationChangeToken(this.lifetimeProvider.GetOrCreate(LifetimeName.Auth, authKey));                 
+            var authLifetimeToken = new CancellationChangeToken(this.lifetimeProvider.GetOrCreate(LifetimeName.Auth, authKey));                 
             entry.SetOptions(new MemoryCacheEntryOptions()
-                            .AddExpirationToken(authTokenLOT)
+                            .AddExpirationToken(authLifetimeToken)
                             .RegisterPostEvictionCallback((key, value, reason, state) => log.Debug("{key} removed from cache", entry.Key)));
             entry.SetValue(data);
             log.Debug("{key} added to cache", entry.Key);

@@ -152,11 +152,11 @@ namespace Precision.Common.HttpClients.Wbdo
         {
             string[] states = ["SELECTED", "INCLUDED", "DEFAULT"];
             // For example ids B, A, B give the string "A,B", which is hashed as UTF-8.
-            var a = EveryFeature.Where(x => states.Contains(x.State, StringComparer.OrdinalIgnoreCase)).Select(x => x.id).ToHashSet().OrderBy(x => x).StringJoin(",");
+            var featureIds = EveryFeature.Where(x => states.Contains(x.State, StringComparer.OrdinalIgnoreCase)).Select(x => x.id).ToHashSet().OrderBy(x => x).StringJoin(",");
 
             using (var sha256 = SHA256.Create())
             {
-                var sourceBytes = Encoding.UTF8.GetBytes(a);
+                var sourceBytes = Encoding.UTF8.GetBytes(featureIds);
                 var hashBytes = sha256.ComputeHash(sourceBytes);
                 StringBuilder builder = new StringBuilder();
                 foreach (var b in hashBytes)

@@ -12,8 +12,8 @@ public class GetSimsAnalyticsOG_Request
 {
     public GetSimsAnalyticsOG_Request(IVehicle vehicle)
     {
-        this.DealerCode = "«DealerSalesCode»";
-        this.Market = "«MarketShort»";
+        this.DealerCode = Keys.SalesCode;
+        this.Market = Keys.MarketShort;
         this.ModelYear = vehicle.Year;
         // WERSCode carries the vehicle's model line id.
         this.WERSCode = vehicle.ModelLineId;

@@ -32,29 +32,29 @@ public class PreviewDetailConverter : JsonConverter
 		JsonSerializer serializer)
 	{
 		List<string> values = new List<string>();
-		JObject o = null;
+		JObject invoice = null;
 		try
 		{
 			// A token that is not an object is swallowed here and gives an empty result.
-			o = JObject.Load(reader);
+			invoice = JObject.Load(reader);
 		}
 		catch (Exception)
 		{
 		}
 
-		if (o != null)
+		if (invoice != null)
 		{
 			try
 			{
-				foreach (var o1 in o["invoiceItems"].ToArray())
+				foreach (var item in invoice["invoiceItems"].ToArray())
 				{
-					var v = o1["values"].ToArray();
-					var d = o1["descriptions"].ToArray();
+					var itemValues = item["values"].ToArray();
+					var descriptions = item["descriptions"].ToArray();
 					// Pairs values and descriptions by index. A descriptions array shorter than
 					// values throws, and the pairs collected so far are kept.
-					for (int i = 0; i < v.Length; i++)
+					for (int i = 0; i < itemValues.Length; i++)
 					{
-						values.Add($"{d[i]["value"]}!{v[i]["value"]}");
+						values.Add($"{descriptions[i]["value"]}!{itemValues[i]["value"]}");
 					}
 				}
 			}

@@ -52,14 +52,13 @@ internal class ReplaceLoggingHttpMessageHandlerBuilderFilter : IHttpMessageHandl
 
             // "ToList()" to avoid the error -- Collection was modified;
             // enumeration operation may not execute.
-            var scopeHanlders = builder.AdditionalHandlers
+            var scopeHandlers = builder.AdditionalHandlers
                 .Where(h => h is LoggingHttpMessageHandler or LoggingScopeHttpMessageHandler)
-                .Select(h => h)
                 .ToList();
 
             // Removes from a copied list, because removing while enumerating AdditionalHandlers
             // directly would throw.
-            foreach (var h in scopeHanlders)
+            foreach (var h in scopeHandlers)
             {
                 builder.AdditionalHandlers.Remove(h);
             }
