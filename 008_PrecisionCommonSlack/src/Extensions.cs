@@ -48,12 +48,12 @@ public static class Extensions
     /// Builds a client outside dependency injection with no logger and no cached message. Errors in
     /// sends are then swallowed without being logged, because every log call checks for null first.
     /// </summary>
-    public static SlackHttpClient CreateSlackClient(string SlackToken)
+    public static SlackHttpClient CreateSlackClient(string slackToken)
     {
         return new SlackHttpClient(new HttpClient
             {
-                DefaultRequestHeaders = { { "Authorization", "Bearer " + SlackToken } },
-                BaseAddress = new Uri("https://slack.com/api/")
+                DefaultRequestHeaders = { { "Authorization", "Bearer " + slackToken } },
+                BaseAddress = new Uri(DefaultUrl)
             },
 #pragma warning disable CS8625
             null
@@ -144,8 +144,7 @@ public static class Extensions
     {
         if (markdownText.Length > STRING_MAX_LENGTH)
             markdownText = markdownText[..STRING_MAX_LENGTH] + "\n\n....Message Truncated....";
-        var block = new SectionBlock(markdownText);
-        return block;
+        return new SectionBlock(markdownText);
     }
 
     /// <summary>
@@ -156,11 +155,11 @@ public static class Extensions
     internal static IEnumerable<List<ILayoutBlock>> SegmentMessages(this SectionBlock[] messages)
     {
         //Get Sets of Messages under  BLOCK_MAX_LENGTH
-        var result = CreateGroupBySize(messages.Select(x => GetMessageSize(x)).ToArray()).ToArray();
+        var groups = CreateGroupBySize(messages.Select(x => GetMessageSize(x)).ToArray()).ToArray();
 
-        foreach (var message in result)
-            if (message[1] > 0)
-                yield return messages.Skip(message[0]).Take(message[1]).ToList<ILayoutBlock>();
+        foreach (var group in groups)
+            if (group[1] > 0)
+                yield return messages.Skip(group[0]).Take(group[1]).ToList<ILayoutBlock>();
     }
 
     //split up so you don't exceed block size but don't split messages
@@ -187,7 +186,6 @@ public static class Extensions
     /// </summary>
     internal static int GetMessageSize(SectionBlock message)
     {
-        var json = JsonConvert.SerializeObject(message);
-        return json.Length;
+        return JsonConvert.SerializeObject(message).Length;
     }
 }

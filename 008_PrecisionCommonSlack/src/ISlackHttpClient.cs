@@ -23,7 +23,7 @@ public interface ISlackMessageBuilder
 
     ISlackMessageBuilder AddMarkdown(string text);
 
-    ISlackMessageBuilder NewMessage(bool AsReply = true);
+    ISlackMessageBuilder NewMessage(bool asReply = true);
 
     ISlackMessageBuilder ToThread(string threadId);
 

@@ -8,7 +8,7 @@ namespace Precision.Common.Slack;
 
 public class SlackHttpClient: ISlackHttpClient
 {
-    private readonly System.Net.Http.HttpClient _HttpClient;
+    private readonly HttpClient _HttpClient;
     private readonly ILogger log;
     private readonly SlackCachedMessage? _cachedMessage;
 
@@ -38,28 +38,28 @@ public class SlackHttpClient: ISlackHttpClient
     /// <returns>the new threadId</returns>
     public async Task<string?> SendMessage(string channel, ICompositionObject message, string? threadTs = null)
     {
-        var comp = new
+        var payload = new
         {
             channel,
             thread_ts = threadTs,
             blocks = message
         };
 
-        var content = JsonConvert.SerializeObject(comp);
+        var content = JsonConvert.SerializeObject(payload);
         return await SendSlackMessage(content, threadTs);
     }
 
 
     public async Task<string?> SendText(string channel, string message, string? threadTs = null)
     {
-        var comp = new
+        var payload = new
         {
             channel,
             thread_ts = threadTs,
             text = message
         };
 
-        var content = JsonConvert.SerializeObject(comp);
+        var content = JsonConvert.SerializeObject(payload);
         return await SendSlackMessage(content, threadTs);
     }
 
@@ -90,14 +90,14 @@ public class SlackHttpClient: ISlackHttpClient
             
             // The length sent is the UTF-8 byte count, not the character count, so it matches the
             // bytes uploaded in step two.
-            var comp = new
+            var payload = new
             {
                 filename = attachment.FileName,
                 length = contentLength
             };
             
             // 1. Get Upload URL
-            var getUploadUrlContent = new StringContent(JsonConvert.SerializeObject(comp),
+            var getUploadUrlContent = new StringContent(JsonConvert.SerializeObject(payload),
                 Encoding.UTF8, "application/json");
             var urlUploadResponse = await _HttpClient.PostAsync("files.getUploadURLExternal", getUploadUrlContent);
             urlUploadResponse.EnsureSuccessStatusCode();
@@ -145,7 +145,7 @@ public class SlackHttpClient: ISlackHttpClient
     /// </summary>
     public async Task<string?> SendSlackMessage(string json, string? threadTs = null)
     {
-        System.Net.Http.StringContent content = new(json, Encoding.UTF8, "application/json");
+        StringContent content = new(json, Encoding.UTF8, "application/json");
         try
         {
             var response = await _HttpClient.PostAsync("chat.postMessage", content);

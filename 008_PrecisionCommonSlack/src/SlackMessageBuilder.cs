@@ -25,7 +25,7 @@ public class SlackMessageBuilder: ISlackMessageBuilder
         _cachedMessage = cachedMessage;
     }
 
-    public static SlackMessageBuilder CreateWitoutClient(string channel)
+    public static SlackMessageBuilder CreateWithoutClient(string channel)
     {
         return new SlackMessageBuilder(null, channel);
     }
@@ -88,7 +88,7 @@ public class SlackMessageBuilder: ISlackMessageBuilder
             FileType = Path.GetExtension(fileName ?? string.Empty).TrimStart('.')
         };
 
-        // The client is null for builders made by CreateWitoutClient, so sending from them throws
+        // The client is null for builders made by CreateWithoutClient, so sending from them throws
         // a NullReferenceException.
         await httpClient.SendFile(message);
 
@@ -141,15 +141,15 @@ public class SlackMessageBuilder: ISlackMessageBuilder
     }
 
     /// <summary>
-    /// Clears the layout but keeps the thread when AsReply is true, so the next Send posts a reply.
+    /// Clears the layout but keeps the thread when asReply is true, so the next Send posts a reply.
     /// Passing false starts a new top-level message.
     /// </summary>
-    public SlackMessageBuilder NewMessage(bool AsReply = true)
+    public SlackMessageBuilder NewMessage(bool asReply = true)
     {
         Layout = new List<ILayoutBlock>();
-        if (AsReply && Thread == null)
+        if (asReply && Thread == null)
             throw new InvalidOperationException("You must first call send before you can add a reply");
-        if (!AsReply) Thread = null;
+        if (!asReply) Thread = null;
 
 
         return this;
@@ -161,7 +161,7 @@ public class SlackMessageBuilder: ISlackMessageBuilder
 
     ISlackMessageBuilder ISlackMessageBuilder.AddMarkdown(string text) => AddMarkdown(text);
 
-    ISlackMessageBuilder ISlackMessageBuilder.NewMessage(bool AsReply) => NewMessage(AsReply);
+    ISlackMessageBuilder ISlackMessageBuilder.NewMessage(bool asReply) => NewMessage(asReply);
 
     async Task<ISlackMessageBuilder> ISlackMessageBuilder.Send()
     {

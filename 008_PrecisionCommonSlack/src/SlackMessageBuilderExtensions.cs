@@ -32,8 +32,8 @@ public static class SlackMessageBuilderExtensions
     /// <summary>
     /// Blocks on the task's Result, so it waits synchronously for the previous send to finish.
     /// </summary>
-    public static SlackMessageBuilder NewMessage(this Task<SlackMessageBuilder> builderTask, bool AsReply = true)
+    public static SlackMessageBuilder NewMessage(this Task<SlackMessageBuilder> builderTask, bool asReply = true)
     {
-        return builderTask.Result.NewMessage(AsReply);
+        return builderTask.Result.NewMessage(asReply);
     }
 }
