@@ -35,7 +35,7 @@ public partial class NotificationDialogViewModel : ObservableObject
     [RelayCommand]
     public async Task SendMessageToSlack()
     {
-        IDealerVehicle d = null;
+        IDealerVehicle dealerVehicle = null;
 
         SlackText = "Sending";
 
@@ -60,7 +60,7 @@ public partial class NotificationDialogViewModel : ObservableObject
                                                .AddDivider()
                                                .AddMarkdown("SentBy: `" + AppSettings.Default.UsersName + "`");
 
-            var message = firstMessage.AddMarkdown($"{d?.DealerName}({d?.DealerCode}) {d?.VehicleKey}")
+            var message = firstMessage.AddMarkdown($"{dealerVehicle?.DealerName}({dealerVehicle?.DealerCode}) {dealerVehicle?.VehicleKey}")
                                       .AddMarkdown(Context.Title+"\n"+content);
             // The divider and the message block are added only when there are messages.
             if (Context.Messages.Any())

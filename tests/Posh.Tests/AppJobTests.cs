@@ -160,7 +160,7 @@ INSERT INTO ValteFen_Replacement_IYST (Vehicle, OldValue, NewValue, ConcepCode) 
             }
             await remoteDb.ConfigureStandardVehicleNames();
             await vinCompiler.Initialize(remoteDb);
-            AppSettings.ImpersonateDealers = await remoteDb.GetImpersionateDealers();
+            AppSettings.ImpersonateDealers = await remoteDb.GetImpersonateDealers();
         }
         var selected = new ObservableSalesDealer(new SalesDealer { DealerID = -1, DealerName = "Dealer One", LanromexCode = "12345" });
         var dealer = Assert.Single(selected.GetDealerCodes());

@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
 namespace Posh.Data;
 
 /// <summary>
@@ -17,7 +19,7 @@ public class SpecialtyConfig
 	public string VehicleName { get; set; }
 	public string SpecialtyName { get; set; }
 	public string Category { get; set; }
-	[System.ComponentModel.DataAnnotations.Schema.Column("CategoryCodes")]
+	[Column("CategoryCodes")]
 	public string CategoryCodesString { get; set; }
 }
 
@@ -47,7 +49,7 @@ public class DealerVehicle
 	public string RegionCode { get; set; }
 	public string DivisionCode { get; set; }
 	public string ModelLineId { get; set; }
-	[System.ComponentModel.DataAnnotations.Schema.Column("Name")]
+	[Column("Name")]
 	public string VehicleName { get; set; }
 	public string VehicleKey { get; set; }
 	public int Year { get; set; }

@@ -52,13 +52,13 @@ public static class DialogExtensions
     public static void ShowNotificationDialog(this Exception e, string header = null)
     {
         // Flatten unwraps nested aggregates, and only the first inner exception is shown.
-        if (e is AggregateException aEx)
-            e = aEx.Flatten().InnerException;
+        if (e is AggregateException aggregate)
+            e = aggregate.Flatten().InnerException;
 
         // PoshException is its own INotification, so it is shown as is and the header argument is
         // not used.
-        if (e is PoshException dEx)
-            ShowNotificationDialog(dEx);
+        if (e is PoshException poshException)
+            ShowNotificationDialog(poshException);
         else
             ShowNotificationDialog(new ExceptionNotification(e, header));
     }
@@ -70,9 +70,9 @@ public static class DialogExtensions
     /// </summary>
     public static Task ShowNotificationOnFailure(this Task task, string header) => task.ContinueWith(t =>
                                                             {
-                                                                if (t.Exception is { } bEx)
+                                                                if (t.Exception is { } exception)
                                                                 {
-                                                                    bEx.ShowNotificationDialog(header);
+                                                                    exception.ShowNotificationDialog(header);
                                                                 }
                                                             });
 }

@@ -23,10 +23,6 @@ internal class AppSettings
 		{
 			Directory.CreateDirectory(DealerFilesDirectory);
 		}
-		if (!Directory.Exists(DealerFilesDirectory))
-		{
-			Directory.CreateDirectory(DealerFilesDirectory);
-		}
 	}
 	/// <summary>
 	/// ImpersonateDealers must be loaded first. First throws when no impersonation matches the
@@ -39,6 +35,6 @@ internal class AppSettings
 
 	public static class Default
 	{
-		public static string UsersName = System.Environment.UserName;
+		public static string UsersName = Environment.UserName;
 	}
 }

@@ -36,7 +36,7 @@ public partial class MainWindowViewModel : ObservableObject
 	public string[] SelectedDealerCodes =>
 	    SelectedDealers.SelectMany(x => x.DealerCodes).ToArray();
 
-	private bool IsInitialized;
+	private bool isInitialized;
 
 	public Task RequestTask
 	{
@@ -58,7 +58,7 @@ public partial class MainWindowViewModel : ObservableObject
 		if(File.Exists(DemoDb.DbPath)) File.Delete(DemoDb.DbPath);
 		// Clearing the flag makes the next compile pull the remote configuration into the new
 		// database again.
-		IsInitialized = false;
+		isInitialized = false;
 		DemoDb.CreateLocalDb(true);
 		SelectedDealers.Clear();
 		Dealers.Clear();
@@ -98,7 +98,7 @@ public partial class MainWindowViewModel : ObservableObject
 			ConfigurationStoreFactory.RefreshConfigurationStoreIfStale(scope.ServiceProvider);
 			// Initialize runs once until ClearDatabase resets the flag. It fills
 			// AppSettings.ImpersonateDealers, so it has to run before the loop.
-			if(!IsInitialized) await Initialize(scopeFactory);
+			if(!isInitialized) await Initialize(scopeFactory);
 			var wbdo = scope.ServiceProvider.GetRequiredService<WbdoDownloader>();
 			var compiler = App.ServiceProvider.GetRequiredService<SalesVinCompiler>();
 			// Progress counts dealer codes, not dealers, because one dealer can carry several
@@ -243,8 +243,8 @@ public partial class MainWindowViewModel : ObservableObject
 		await remoteDb.ConfigureStandardVehicleNames();
 		var compiler = scope.ServiceProvider.GetRequiredService<SalesVinCompiler>();
 		await compiler.Initialize(remoteDb);
-		AppSettings.ImpersonateDealers = await remoteDb.GetImpersionateDealers();
-		IsInitialized = true;
+		AppSettings.ImpersonateDealers = await remoteDb.GetImpersonateDealers();
+		isInitialized = true;
 	}
 
     /// <summary>

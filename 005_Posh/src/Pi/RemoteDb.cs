@@ -134,7 +134,7 @@ SELECT
 
 	#region **** IDataLookupService ****
 
-	public Task<Impersonation[]> GetImpersionateDealers() => Impersonations.ToArrayAsync();
+	public Task<Impersonation[]> GetImpersonateDealers() => Impersonations.ToArrayAsync();
 
 	public DealerVehicle[] GetVehicles()
 	{

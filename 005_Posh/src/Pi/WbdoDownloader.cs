@@ -53,12 +53,9 @@ namespace Posh.Pi
       }
       catch (LanromexAPIException ex) when (ex.Message.Contains("Dear User", StringComparison.OrdinalIgnoreCase))
       {
-        if (ex.Message.Contains("Dear User", StringComparison.OrdinalIgnoreCase))
-        {
-          // The session is logged out and the call pauses a second before the retry exception, so
-          // the retry does not reuse that session.
-          wbdo.Logout(impersonate.DealerID, "www.ordermanagement.dealerconnection.com");
-        }
+        // The session is logged out and the call pauses a second before the retry exception, so
+        // the retry does not reuse that session.
+        wbdo.Logout(impersonate.DealerID, "www.ordermanagement.dealerconnection.com");
         await Task.Delay(1000);
         // The original exception is kept as the inner exception.
         throw new LanromexAPIRetryException(null, "Dumb Dear User Error", ex);
@@ -100,10 +97,7 @@ namespace Posh.Pi
       }
       catch (LanromexAPIException ex) when (ex.Message.Contains("Dear User", StringComparison.OrdinalIgnoreCase))
       {
-        if (ex.Message.Contains("Dear User", StringComparison.OrdinalIgnoreCase))
-        {
-          wbdo.Logout(impersonate.DealerID, "www.ordermanagement.dealerconnection.com");
-        }
+        wbdo.Logout(impersonate.DealerID, "www.ordermanagement.dealerconnection.com");
         await Task.Delay(1000);
         throw new LanromexAPIRetryException(null, "Dumb Dear User Error", ex);
       }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Threading.Tasks;
 using Precision.Common;
 
@@ -13,8 +15,8 @@ internal static class ReverseFileReader
    /// </summary>
    public static async Task<string> ReadTextAsync(string path, int lineCount)
    {
-      var content = new System.Text.StringBuilder();
-      var bytes = new System.Collections.Generic.List<byte>();
+      var content = new StringBuilder();
+      var bytes = new List<byte>();
       try
       {
          if (path is null)
@@ -58,6 +60,6 @@ internal static class ReverseFileReader
       }
 
       // The log is UTF-8, so the bytes are decoded together once the scan is done.
-      return content.Insert(0, System.Text.Encoding.UTF8.GetString(bytes.ToArray())).ToString();
+      return content.Insert(0, Encoding.UTF8.GetString(bytes.ToArray())).ToString();
    }
 }

@@ -26,9 +26,9 @@ public class SalesValteFenCompiler : ValteFenCompiler
     public static async Task Run(string dealerCode,IServiceScopeFactory scopeFactory)
     {
         DealerVehicle[] vehicles;
-        using (var remoteDb = new DemoDb(false))
+        using (var localDb = new DemoDb(false))
         {
-            vehicles = remoteDb.GetDealerVehiclesForCompiler(dealerCode);
+            vehicles = localDb.GetDealerVehiclesForCompiler(dealerCode);
         }
 
         foreach (var vehicle in vehicles)
@@ -56,7 +56,6 @@ public class SalesValteFenCompiler : ValteFenCompiler
             {
                 // Other failures are logged and the loop moves on to the next vehicle.
                 Log.Error("Error Running ValteFen {msg}", e.Message);
-                continue;
             }
         }
     }
