@@ -1,6 +1,6 @@
 using Posh.ValteFens;
 using ValteFens.Shared;
-using static ValteFens.Shared.ValteFenCalculatorSettings;
+using static ValteFens.Shared.ValteFenInputSettings;
 
 namespace ValteFens
 {
@@ -41,13 +41,13 @@ namespace ValteFens
         /// </summary>
         public override decimal CalculatePercentAvgTurnRate(IValteFen ft, WeightedAverages wAvg)
         {
-            WeightedAverages wavg = new WeightedAverages
+            WeightedAverages parentAverages = new WeightedAverages
             {
                 DealerSalesDOL = ftParent.DealerSalesAvgDOL,
                 MarketSalesDOL = ftParent.MarketAreaSalesAvgDOL,
                 RegionSalesDOL = ftParent.RegionSalesAvgDOL
             };
-            return base.CalculatePercentAvgTurnRate(ft, wavg);
+            return base.CalculatePercentAvgTurnRate(ft, parentAverages);
         }
 
         /// <summary>
@@ -55,7 +55,6 @@ namespace ValteFens
         /// </summary>
         public override void NormalizeTargetMixes()
         {
-            return;
         }
     }
 }

@@ -1,7 +1,7 @@
 using System.Linq;
 using ValteFens.Shared;
 using Posh.ValteFens;
-using static ValteFens.Shared.ValteFenCalculatorSettings;
+using static ValteFens.Shared.ValteFenInputSettings;
 
 namespace ValteFens
 {

@@ -10,7 +10,7 @@ namespace Posh.ValteFens
         public static void CreateNonOptionsCalculator(IValteFen[] valteFens)
         {
             // A FamilySegmentTotalIndex of -1 means the row is excluded from standard calculation.
-            var nonOptions = valteFens.Where(x => x.FamilySegmentTotalIndex > -1 && x.SubCategory != "Options");
+            var nonOptions = valteFens.Where(x => x.FamilySegmentTotalIndex > -1 && x.SubCategory != ValteFenCategories.Options);
 
             // Groups by index and the concatenated segment and subcategory text.
             var valteFenGroups = nonOptions.GroupBy(x => (x.FamilySegmentTotalIndex, x.FamilySegment + x.SubCategory)).ToArray();
@@ -26,7 +26,7 @@ namespace Posh.ValteFens
 
         public static void CreateOptionsCalculator(IValteFen[] valteFens)
         {
-            var options = valteFens.Where(x => x.SubCategory == "Options" && x.CategoryCode.IsNotNullOrEmpty());
+            var options = valteFens.Where(x => x.SubCategory == ValteFenCategories.Options && x.CategoryCode.IsNotNullOrEmpty());
             // Rows in one segment and code with different inputs form separate groups.
             var categoryGroups = options.GroupBy(x => (x.FamilySegment, x.CategoryCode, optionInputs: ValteFenInputSettings.GetCalculatorInputs(x))).ToArray();
             for (int i = 0; i < categoryGroups.Length; i++)
@@ -36,7 +36,7 @@ namespace Posh.ValteFens
 
                 // Looks up the summary of the segment's period and category by code, so each segment
                 // uses its own totals.
-                var summary = valteFens.Where(x => x.DataFormatLevel == "Summary" && x.Period == ftGroup[0].Period && x.Category == ftGroup[0].Category && x.CategoryCode == catGroup.Key.CategoryCode).FirstOrDefault();
+                var summary = valteFens.Where(x => x.DataFormatLevel == ValteFenFormats.Summary && x.Period == ftGroup[0].Period && x.Category == ftGroup[0].Category && x.CategoryCode == catGroup.Key.CategoryCode).FirstOrDefault();
                 if (summary == null)
                 {
                     // With no summary, a blank record supplies the parent totals.
