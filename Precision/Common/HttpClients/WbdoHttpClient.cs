@@ -1,7 +1,4 @@
 using System.Net.Http;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
-using LazyCache;
 using Newtonsoft.Json;
 using Precision.Common.Data;
 using Precision.Common.HttpClients.Auth;
@@ -131,33 +128,5 @@ namespace Precision.Common.HttpClients
 
         public Task<UsefulLink[]> UsefulLinks_do(IDealerKey dealer, CancellationToken cancellationToken = default)
             => throw EndpointNotKnown(nameof(UsefulLinks_do));
-    }
-}
-
-namespace Microsoft.Extensions.DependencyInjection
-{
-    using Precision.Common.HttpClients;
-    using Precision.Common.HttpClients.Auth;
-
-    public static class WbdoHttpClientExtensions
-    {
-        /// <summary>
-        /// Registers <see cref="IWbdoHttpClient"/> beside the client the builder made, with the
-        /// login state it keeps per dealer; the base address is the setting "Wbdo:Url".
-        /// </summary>
-        public static IHttpClientBuilder AddWbdoHttpClient(this IHttpClientBuilder builder)
-        {
-            var services = builder.Services;
-            services.AddSingleton<IAppCache>(_ => new CachingService());
-            services.AddSingleton<LifetimeProvider>();
-            services.AddSingleton<DealerCookieProvider>();
-            services.AddSingleton<WbdoAuthorizedLockProvider>();
-
-            return services.AddHttpClient<IWbdoHttpClient, WbdoHttpClient>((svcs, http) =>
-            {
-                var config = svcs.GetService<IConfiguration>();
-                http.BaseAddress = new Uri(config?["Wbdo:Url"] ?? WbdoHttpClient.DefaultUrl);
-            });
-        }
     }
 }

@@ -11,36 +11,3 @@ namespace ValteFen.Compiler.Data
         string[] MustRunAfter { get; }
     }
 }
-
-namespace ValteFen.Compiler.Standardizations
-{
-    using ValteFen.Compiler.Data;
-
-    /// <summary>
-    /// A step that changes the records it is given and returns them.
-    /// </summary>
-    public interface IStandardization : IJournalAware
-    {
-        ValteFenRecord[] Standardize(ValteFenRecord[] data);
-    }
-}
-
-namespace ValteFen.Compiler.Fabrication
-{
-    using ValteFen.Compiler.Data;
-
-    /// <summary>
-    /// A step that builds new records from the records it is given.
-    /// </summary>
-    public interface IFabricator : IJournalAware
-    {
-        ValteFenRecord[] CreateRecords(ValteFenRecord[] records);
-    }
-
-    /// <summary>
-    /// A fabricator of the summary (third) rows of a category.
-    /// </summary>
-    public interface ISummaryFabricator : IFabricator
-    {
-    }
-}
