@@ -172,7 +172,7 @@ public class SalesValteFenCompiler : ValteFenCompiler
     {
         // E.g. dealer "D1" and vehicle "Sales" match "D1.Sales.*.html". Every match is read in
         // turn.
-        var searchName = Vehicle.DealerCode +"."+ Vehicle.VehicleName + ".*.html";
+        var searchName = FileFilter;
         var files = Directory.GetFiles(ValteFenDirectory, searchName);
         log.Information("{cnt} files found at {directory} {search}", files.Length, ValteFenDirectory, searchName);
         foreach (var file in files)
